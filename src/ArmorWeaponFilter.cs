@@ -373,13 +373,10 @@ namespace MedianRSU
         /// </summary>
         private void CreateRegex()
         {
-            if (max < min)
-            { // >= min
-                regex = new System.Text.RegularExpressions.Regex(
-                      @"000.+?(000)?.*Enhanced\s*Damage"
-                + "", RegexOptions.IgnoreCase);
-            }
-            else if (max == min)
+            // max < min means at least min: the range from min up to 99999, the five-digit bound
+            // that the range code below assumes.
+            int top = max < min ? 99999 : max;
+            if (top == min)
             { // = min
                 // When min equals max, the pattern needs that exact number. The \D around it stops
                 // a longer number that contains it from matching.
@@ -393,7 +390,7 @@ namespace MedianRSU
                 // Both bounds are padded to five digits so they can be compared digit by digit.
                 // This assumes values below 100000.
                 string minstr = min.ToString().PadLeft(5,'0');
-                string maxstr = max.ToString().PadLeft(5, '0');
+                string maxstr = top.ToString().PadLeft(5, '0');
                 int[] minarr = new int[5]; int[] maxarr = new int[5];
                 for (int k = 0; k < 5; k++)
                 {

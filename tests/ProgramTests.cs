@@ -58,6 +58,31 @@ namespace MedianRSU.Tests
 			}
 		}
 
+		/// <summary>
+		/// Runs the action, closing the message box that it opens; returns the box's message (Mono
+		/// keeps it in the field msgbox_text), or null when no box opened.
+		/// </summary>
+		public static string Dismiss(Action action)
+		{
+			string message = null;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate {
+				foreach (Form open in Application.OpenForms) {
+					if (open.Modal) {
+						message = (string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
+						open.Close();
+						timer.Stop();
+						return;
+					}
+				}
+			};
+			timer.Start();
+			action();
+			timer.Dispose();
+			return message;
+		}
+
 		public static T Find<T>(Control form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true)[0];
