@@ -45,6 +45,7 @@ namespace MedianRSU {
         private System.Windows.Forms.ListBox listBoxFilters;
         private System.Windows.Forms.Button buttonRemove;
         private System.Windows.Forms.ToolTip toolTipRunes;
+        private System.Windows.Forms.Button buttonConvert;
 
         protected override void Dispose(bool disposing)
         {
@@ -89,6 +90,7 @@ namespace MedianRSU {
             this.listBoxFilters = new System.Windows.Forms.ListBox();
             this.buttonRemove = new System.Windows.Forms.Button();
             this.toolTipRunes = new System.Windows.Forms.ToolTip(this.components);
+            this.buttonConvert = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.objectListView1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownLevelMin)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownLevelMax)).BeginInit();
@@ -382,6 +384,15 @@ namespace MedianRSU {
             this.buttonRemove.Text = "Remove";
             this.buttonRemove.Click += new System.EventHandler(this.ButtonRemove_Click);
             // 
+            // buttonConvert
+            // 
+            this.buttonConvert.Location = new System.Drawing.Point(148, 662);
+            this.buttonConvert.Name = "buttonConvert";
+            this.buttonConvert.Size = new System.Drawing.Size(120, 26);
+            this.buttonConvert.TabIndex = 25;
+            this.buttonConvert.Text = "Convert";
+            this.buttonConvert.Click += new System.EventHandler(this.ButtonConvert_Click);
+            // 
             // Form1
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
@@ -413,6 +424,7 @@ namespace MedianRSU {
             this.Controls.Add(this.buttonAddEd);
             this.Controls.Add(this.listBoxFilters);
             this.Controls.Add(this.buttonRemove);
+            this.Controls.Add(this.buttonConvert);
             this.DoubleBuffered = true;
             this.Name = "Form1";
             this.ShowIcon = false;
@@ -581,6 +593,19 @@ namespace MedianRSU {
 		void ButtonAddEd_Click(object sender, EventArgs e) {
 			listBoxFilters.Items.Add(new EnhancedDamageFilter(TextProperties(), (int)numericUpDownEdMin.Value, (int)numericUpDownEdMax.Value));
 			RefreshList();
+		}
+
+		/// <summary>
+		/// Turns the game's .txt tables in the current folder into data.xml and types.xml there; a
+		/// missing table or a bad header shows its message and the window stays open.
+		/// </summary>
+		void ButtonConvert_Click(object sender, EventArgs e) {
+			try {
+				new TxtToXml().Transform();
+				MessageBox.Show("data.xml and types.xml were written to " + Directory.GetCurrentDirectory() + "; they are read at the next start.", "Convert", MessageBoxButtons.OK, MessageBoxIcon.Information);
+			} catch (Exception ex) {
+				MessageBox.Show(ex.Message, "Error: ", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 
 		void ButtonRemove_Click(object sender, EventArgs e) {

@@ -547,14 +547,14 @@ namespace MedianRSU
                         {
                             // This is the displayed value formula: floor(base * percent / 100) +
                             // flat. Columns 0/1 are the min/max base, 2/3 the low/high percent
-                            // (starting at 100), 4/5 the flat amounts added to both ends, and 6/7
-                            // extra flat amounts for the max end only. For example, base 10/20,
-                            // percent 100/150, [4]=2, [5]=3, [6]=1, [7]=1 gives num1=12, num2=18,
-                            // num3=23, num4=34, shown as "(12-18) To (23-34)".
+                            // (starting at 100), 4/5 the flat amounts of the min end and 6/7 those
+                            // of the max end. For example, base 10/20, percent 100/150, [4]=2,
+                            // [5]=3, [6]=1, [7]=1 gives num1=12, num2=18, num3=21, num4=31, shown
+                            // as "(12-18) To (21-31)".
                             int num1 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 0] * runeDesc.itemStatsNumNew[i, 2] / 100.0)) + runeDesc.itemStatsNumNew[i, 4];
                             int num2 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 0] * runeDesc.itemStatsNumNew[i, 3] / 100.0)) + runeDesc.itemStatsNumNew[i, 5];
-                            int num3 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 1] * runeDesc.itemStatsNumNew[i, 2] / 100.0)) + runeDesc.itemStatsNumNew[i, 4] + runeDesc.itemStatsNumNew[i, 6];
-                            int num4 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 1] * runeDesc.itemStatsNumNew[i, 3] / 100.0)) + runeDesc.itemStatsNumNew[i, 5] + runeDesc.itemStatsNumNew[i, 7];
+                            int num3 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 1] * runeDesc.itemStatsNumNew[i, 2] / 100.0)) + runeDesc.itemStatsNumNew[i, 6];
+                            int num4 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 1] * runeDesc.itemStatsNumNew[i, 3] / 100.0)) + runeDesc.itemStatsNumNew[i, 7];
 
                             string chk = "";
                             string chk2 = "";
@@ -613,7 +613,7 @@ namespace MedianRSU
                             }
 
                             // Rows 1-3 are damage rows. For them the average of each end is
-                            // appended, for example (12+23)/2 = 17.5.
+                            // appended, for example (12+21)/2 = 16.5.
                             if (i == 1 || i == 2 || i == 3)
                             {
                                 if (num1s2 == num2s2)
@@ -933,8 +933,8 @@ namespace MedianRSU
                         {
                             int num1 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 4];
                             int num2 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 5];
-                            int num3 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 4] + runeDesct[0].itemStatsNumNew[i, 6];
-                            int num4 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 5] + runeDesct[0].itemStatsNumNew[i, 7];
+                            int num3 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 6];
+                            int num4 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 7];
 
                             string chk = "";
                             string chk2 = "";
@@ -1027,8 +1027,8 @@ namespace MedianRSU
                                     {
                                         int numa1 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 4];
                                         int numa2 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 5];
-                                        int numa3 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 4] + runeDesct[j].itemStatsNumNew[i, 6];
-                                        int numa4 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 5] + runeDesct[j].itemStatsNumNew[i, 7];
+                                        int numa3 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 6];
+                                        int numa4 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 7];
 
                                         stat = ItemDesc.itemStats[i];
 
@@ -1051,8 +1051,8 @@ namespace MedianRSU
                                                 runeDesct[j].itemStatsNumNew[i, 3] -= 100;
                                                 numa1 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 4];
                                                 numa2 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 5];
-                                                numa3 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 4] + runeDesct[j].itemStatsNumNew[i, 6];
-                                                numa4 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 5] + runeDesct[j].itemStatsNumNew[i, 7];
+                                                numa3 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 6];
+                                                numa4 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 7];
 
                                                 chk = "";
                                                 chk2 = "";
@@ -1155,10 +1155,10 @@ namespace MedianRSU
                                                 runeDesct[0].itemStatsNumNew[i, 2] -= 100;
                                                 runeDesct[0].itemStatsNumNew[i, 3] -= 100;
 
-                                                numa1 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[0, 4];
-                                                numa2 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[0, 5];
-                                                numa3 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[0, 4] + runeDesct[0].itemStatsNumNew[i, 6];
-                                                numa4 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[0, 5] + runeDesct[0].itemStatsNumNew[i, 7];
+                                                numa1 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 4];
+                                                numa2 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 5];
+                                                numa3 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 6];
+                                                numa4 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 7];
 
                                                 chk = "";
                                                 chk2 = "";
@@ -2077,7 +2077,7 @@ namespace MedianRSU
 
                             s = skillsTable.list[props[i].min].skilldesc;
 
-                            s = FunctionY(s, pr, pr, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, charStatsTable.table.ContainsKey(skillsTable.list[pr].charclass) ? charStatsTable.table[skillsTable.list[pr].charclass].classOnly : "", opparam);
+                            s = FunctionY(s, pr, pr, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, charStatsTable.table.ContainsKey(skillsTable.list[props[i].min].charclass) ? charStatsTable.table[skillsTable.list[props[i].min].charclass].classOnly : "", opparam);
                         }
                         else
                         {
@@ -2091,7 +2091,7 @@ namespace MedianRSU
                             // For a skill range, the class-only text is used only if every skill
                             // in the range belongs to the same class. Otherwise the generic
                             // "(Class Only)" is used.
-                            for (int k = props[i].min + 1; k <= Math.Min(props[i].max, skillsTable.list.Count); k++)
+                            for (int k = props[i].min + 1; k <= Math.Min(props[i].max, skillsTable.list.Count - 1); k++)
                             {
                                 if (sk != skillsTable.list[k].charclass)
                                 {
@@ -2219,7 +2219,7 @@ namespace MedianRSU
                         ii = iscTable.table[props[i].stat];
                         if (Int32.TryParse(props[i].param, out pr))
                         {
-                            if (skillsTable.list.Count < pr || pr < 0)
+                            if (skillsTable.list.Count <= pr || pr < 0)
                             {
                                 break;
                             }
