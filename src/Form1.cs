@@ -438,9 +438,7 @@ namespace MedianRSU {
 
         }
 		#region Variables
-		private List<Rune> runes;
 		private List<Item> items;
-		private Dictionary<string, Set> sets;
 		private List<SkillsItem> skills;
 		private Form3 form3;
 		private UInt64 runeMask;
@@ -476,9 +474,7 @@ namespace MedianRSU {
 			olvColumnType.AspectGetter = typeGetter;
 			olvColumnInfo.AspectGetter = infoGetter;
 
-			this.runes = runes;
 			this.items = items;
-			this.sets = sets;
 			this.skills = skills;
 
 			comboBoxType.Items.Add(new iTypeSettings("All", ~new Tools.Flags(), 0));
