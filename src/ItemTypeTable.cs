@@ -72,7 +72,7 @@ namespace MedianRSU
 		}
 
 		/// <summary>
-		/// The d argument is not stored. desc starts as "" and is set only from settings.xml.
+		/// desc starts as the type's name from itemtypes.txt (d); a Desc in settings.xml replaces it.
 		/// </summary>
 		public ITTItem(string c, string p1, string p2, string cc, string d, int i)
 		{
@@ -80,7 +80,7 @@ namespace MedianRSU
 			parent1 = p1;
 			parent2 = p2;
 			classCode = cc;
-			desc = "";
+			desc = d;
 			classDesc = "";
 			className = "";
 			maxSock = i;
@@ -312,8 +312,8 @@ namespace MedianRSU
 						ITTSettings value2;
 						if (dicoSettings.TryGetValue(table[kp.Key].code, out value2))
 						{
-							// An empty Desc in settings.xml leaves the description blank rather
-							// than clearing something else.
+							// A non-empty Desc in settings.xml replaces the name from itemtypes.txt;
+							// an empty one keeps it.
 							if (value2.desc != "") { table[kp.Key].desc = value2.desc; }
 						}
 

@@ -55,7 +55,7 @@ namespace MedianRSU.Tests
 		{
 			string folder = Running.Folder(null);
 			File.WriteAllText(Path.Combine(folder, "settings.xml"), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.xml")).Replace("</SETTINGS>",
-				"<ITEMTYPE Code=\"swor\" Desc=\"Swords\" /><ITEMTYPE Code=\"amas\" Desc=\"Amazon Spears\" /><ITEMTYPE Code=\"tors\" Desc=\"Body Armor\" /><ITEMTYPE Code=\"shld\" Desc=\"Shields\" /></SETTINGS>"));
+				"<ITEMTYPE Code=\"amas\" Desc=\"Amazon Spears\" /><ITEMTYPE Code=\"tors\" Desc=\"Body Armor\" /><ITEMTYPE Code=\"shld\" Desc=\"Shields\" /></SETTINGS>"));
 			File.WriteAllLines(Path.Combine(folder, "string.txt"), new[] {
 				"ssw\tShort Sword", "qui\tQuilted Armor", "buc\tBuckler", "am1\tMaiden Spear", "r01\tEl Rune", "r02\tEld Rune", "Runeword1\tSteel",
 				"Amazon\tAmazon", "AmaOnly\t(Amazon Only)", "Sorceress\tSorceress", "SorOnly\t(Sorceress Only)",
@@ -64,8 +64,8 @@ namespace MedianRSU.Tests
 			File.WriteAllText(Path.Combine(folder, "expansionstring.txt"), "");
 			File.WriteAllText(Path.Combine(folder, "patchstring.txt"), "");
 			Write(folder, "itemtypes.txt", "ItemType,code,equiv1,equiv2,class,maxsock40",
-				"code=weap", "code=swor|equiv1=weap|maxsock40=3", "code=amaw|equiv1=weap|class=ama", "code=amas|equiv1=amaw|maxsock40=4",
-				"code=armo", "code=tors|equiv1=armo|maxsock40=3", "code=shld|equiv1=armo|maxsock40=3", "code=rune");
+				"code=weap", "ItemType=Sword|code=swor|equiv1=weap|maxsock40=3", "code=amaw|equiv1=weap|class=ama", "ItemType=Amazon Spear|code=amas|equiv1=amaw|maxsock40=4",
+				"code=armo", "ItemType=Armor|code=tors|equiv1=armo|maxsock40=3", "ItemType=Shield|code=shld|equiv1=armo|maxsock40=3", "ItemType=Rune|code=rune");
 			Write(folder, "weapons.txt", Items,
 				"code=ssw|type=swor|namestr=ssw|hasinv=1|gemsockets=2|invwidth=1|invheight=3|gemapplytype=0|mindam=4|maxdam=12",
 				"code=am1|type=amas|namestr=am1|hasinv=1|gemsockets=6|invwidth=2|invheight=4|gemapplytype=0|mindam=10|maxdam=20");
@@ -79,7 +79,7 @@ namespace MedianRSU.Tests
 				"code=r01|letter=El|weaponmod1code=att|weaponmod1min=50|weaponmod1max=50|helmmod1code=ac|helmmod1min=15|helmmod1max=15",
 				"code=r02|letter=Eld|weaponmod1code=str|weaponmod1min=5|weaponmod1max=5");
 			Write(folder, "runes.txt", "name,complete,server,itype{1-6},etype{1-3},rune{1-6},t1code{1-7},t1param{1-7},t1min{1-7},t1max{1-7}",
-				"name=Runeword1|complete=1|itype1=swor|rune1=r01|rune2=r02|t1code1=dmg%|t1min1=20|t1max1=20",
+				"name=Runeword1|complete=1|itype1=swor|itype2=amas|rune1=r01|rune2=r02|t1code1=dmg%|t1min1=20|t1max1=20",
 				"name=Unfinished|complete=0|itype1=swor|rune1=r01");
 			Write(folder, "skills.txt", "skill,id,skilldesc,charclass",
 				"skill=Attack|id=0|skilldesc=attack", "skill=Fire Bolt|id=1|skilldesc=fire bolt|charclass=sor", "skill=Magic Arrow|id=2|skilldesc=magic arrow|charclass=ama");
@@ -140,7 +140,7 @@ namespace MedianRSU.Tests
 
 			Assert.Single(data.SelectNodes("/DATA/RUNEWORDS/ITEM"));
 			XmlElement runeword = Item(data, "RUNEWORDS", "Name", "Steel");
-			Assert.Equal("ElEld|El|Eld|Swords|35|0000000000000003", string.Join("|", runeword.GetAttribute("RuneName"), runeword.GetAttribute("R0"), runeword.GetAttribute("R1"), runeword.GetAttribute("Type"), runeword.GetAttribute("Level"), runeword.GetAttribute("RuneFlag")));
+			Assert.Equal("ElEld|El|Eld|Amazon Spears/Sword|35|0000000000000003", string.Join("|", runeword.GetAttribute("RuneName"), runeword.GetAttribute("R0"), runeword.GetAttribute("R1"), runeword.GetAttribute("Type"), runeword.GetAttribute("Level"), runeword.GetAttribute("RuneFlag")));
 			Assert.Equal(new[] { "+20% Enhanced Damage", "+50 to Attack Rating", "+5 to Strength" }, Lines(runeword.InnerText));
 
 			Assert.Equal(3, data.SelectNodes("/DATA/UNIQUES/ITEM").Count);
@@ -166,7 +166,9 @@ namespace MedianRSU.Tests
 			Assert.Equal(8, types.SelectNodes("/ITEMTYPESINFO/ITEMTYPE").Count);
 
 			Running.Program(folder, form => {
-				Assert.Equal(6, Running.Find<ObjectListView>(form, "objectListView1").Items.Count);
+				ObjectListView list = Running.Find<ObjectListView>(form, "objectListView1");
+				Assert.Equal(6, list.Items.Count);
+				Assert.Equal("Steel|Amazon Spears/Sword", list.Items[0].Text + "|" + list.Items[0].SubItems[3].Text);
 				Assert.Equal(9, Running.Find<ComboBox>(form, "comboBoxType").Items.Count);
 			});
 		}
@@ -236,9 +238,9 @@ namespace MedianRSU.Tests
 			ItemType spear = types.table["amas"];
 			Assert.Equal("ama|1|Amazon|(Amazon Only)", string.Join("|", spear.ClassCode, spear.ClassFlag, spear.ClassName, spear.ClassDesc));
 			Assert.Equal("", types.table["swor"].ClassCode);
-			Assert.Equal("Amazon Spears/Swords", types.table["weap"].Desc);
+			Assert.Equal("Amazon Spears/Sword", types.table["weap"].Desc);
 			Assert.Equal("Amazon Spears", types.table["amaw"].Desc);
-			Assert.Equal("Swords", types.table["swor"].Desc);
+			Assert.Equal("Sword", types.table["swor"].Desc);
 
 			ItemType weapon = types.table["weap"], armor = types.table["armo"];
 			Assert.True(weapon.GemSocketWeapon && !weapon.GemSocketArmor && !weapon.MultiGemSocket);
