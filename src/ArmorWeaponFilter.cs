@@ -406,18 +406,20 @@ namespace MedianRSU
                 {
                     one+= minarr[i];
                 }
-                // The zeros are stripped because the description shows numbers without padding.
+                // The padding zeros are stripped because the description shows numbers without
+                // padding. While no shared non-zero digit comes first, a 0 is still padding.
                 one = one.TrimStart('0') + "(";
+                bool padding = one == "(";
                 if (i < 5)
                 {
                     // fewd matches any digits for the places after the first differing digit. For
                     // 120..150 that is \d{1}.
                     string fewd = ((5 - i - 1) > 0) ? @"\d{" + (5 - i - 1) + "}" : "";
-                    string minch = minarr[i] == 0 ? "" : "" + minarr[i];
+                    string minch = minarr[i] == 0 && padding ? "" : "" + minarr[i];
                     // Adds three alternatives: numbers from min up at the differing digit, numbers
                     // from max down, and any digit strictly between them. For 120..150 this gives
                     // 1(2[0-9]|50|[3-4]\d{1}), which covers 120 to 150.
-                    one += T9(minch, minarr, i + 1);
+                    one += T9(minch, minarr, i + 1, padding);
                     one += "|" + F0("" + maxarr[i], maxarr, i + 1);
                     if (maxarr[i] > minarr[i] + 2)
                     {
@@ -436,21 +438,21 @@ namespace MedianRSU
                     + "", RegexOptions.IgnoreCase | RegexOptions.Multiline);
             }
         }
-        /// <summary>Increases.</summary>
-        public string T9(string s, int[] v,int i)
+        /// <summary>Increases. Leading zeros of s are stripped only while they are padding.</summary>
+        public string T9(string s, int[] v,int i, bool padding)
         {
-            s = s.TrimStart('0');
+            if (padding) s = s.TrimStart('0');
             if (i < v.Length)
             {
                 // A 9 cannot be raised, so it is fixed and the next digit is tried.
                 if (v[i] == 9)
                 {//99 99
-                    return T9(s + "9", v, i + 1);
+                    return T9(s + "9", v, i + 1, padding);
                 }
                 else if (v[i] == 8)
                 {
                     if (v.Length - i - 1 > 0)
-                        return s + "9" + @"\d{" + (v.Length - i - 1) + "}|" + T9(s + "8", v, i + 1);
+                        return s + "9" + @"\d{" + (v.Length - i - 1) + "}|" + T9(s + "8", v, i + 1, padding);
                     return s + "[8-9]"; //bad case
                 }
                 else //0-7
@@ -458,7 +460,7 @@ namespace MedianRSU
                     if (v.Length - i - 1 > 0)
                     {
                         return s + "[" + (v[i] + 1) + "-9]" + @"\d{" + (v.Length - i - 1) + "}" +
-                        "|" + T9(s + v[i], v, i + 1);
+                        "|" + T9(s + v[i], v, i + 1, padding);
                     }
                     // At the last digit, the bound itself is included, so the class starts at v[i]
                     // and not v[i] + 1.

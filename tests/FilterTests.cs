@@ -175,6 +175,12 @@ namespace MedianRSU.Tests
 			Assert.False(Passes(range, "+119% Enhanced Damage"));
 			Assert.False(Passes(range, "+151% Enhanced Damage"));
 			Assert.False(Passes(range, "+150% Enhanced Defense"));
+			EnhancedDamageFilter zeroAfterShared = new EnhancedDamageFilter(FilterProperties.DescOnly, 100, 150);
+			Assert.True(Passes(zeroAfterShared, "+100% Enhanced Damage") && Passes(zeroAfterShared, "+105% Enhanced Damage"));
+			Assert.False(Passes(zeroAfterShared, "+15% Enhanced Damage"));
+			EnhancedDamageFilter thousands = new EnhancedDamageFilter(FilterProperties.DescOnly, 1000, 1050);
+			Assert.True(Passes(thousands, "+1005% Enhanced Damage"));
+			Assert.False(Passes(thousands, "+105% Enhanced Damage"));
 
 			EnhancedDamageFilter exact = new EnhancedDamageFilter(FilterProperties.DescOnly, 150, 150);
 			Assert.True(Passes(exact, "+150% Enhanced Damage"));
