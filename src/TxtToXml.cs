@@ -107,22 +107,28 @@ namespace MedianRSU
             if (settings.Exists)
             {
                 StreamReader sr = new StreamReader(settings.OpenRead());
-                XmlTextReader xtr = new XmlTextReader(sr);
-                // With no resolver, external entities and DTDs referenced by the settings file are
-                // not fetched.
-                xtr.XmlResolver = null;
-
-                while (xtr.Read())
+                try
                 {
-                    if (xtr.NodeType == XmlNodeType.Element && xtr.LocalName.ToUpperInvariant() == "LEVEL")
+                    XmlTextReader xtr = new XmlTextReader(sr);
+                    // With no resolver, external entities and DTDs referenced by the settings file are
+                    // not fetched.
+                    xtr.XmlResolver = null;
+
+                    while (xtr.Read())
                     {
-                        minlvl = int.TryParse(xtr.GetAttribute("MinLvl"), out minlvl) ? minlvl : minlvl;
-                        maxlvl = int.TryParse(xtr.GetAttribute("MaxLvl"), out maxlvl) ? maxlvl : maxlvl;
-                        break;
+                        if (xtr.NodeType == XmlNodeType.Element && xtr.LocalName.ToUpperInvariant() == "LEVEL")
+                        {
+                            int lvl;
+                            minlvl = int.TryParse(xtr.GetAttribute("MinLvl"), out lvl) ? lvl : minlvl;
+                            maxlvl = int.TryParse(xtr.GetAttribute("MaxLvl"), out lvl) ? lvl : maxlvl;
+                            break;
+                        }
                     }
                 }
-
-                sr.Close();
+                finally
+                {
+                    sr.Close();
+                }
             }
 
             List<string> list = new List<string>();
@@ -1733,9 +1739,9 @@ namespace MedianRSU
 
                 // Poison damage is stored per frame in 256ths and is multiplied by the length in
                 // frames. For example, min 512 with length 75 gives 512/256*75/25 = 6 in the range
-                // form.
-                a = (poisontot[1] != poisontot[2] ? "(" + Math.Floor(((double)poisontot[1] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[2] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[2] / 256) * poisontot[7]).ToString());
-                b = (poisontot[4] != poisontot[5] ? "(" + Math.Floor(((double)poisontot[4] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[5] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[4] / 256) * poisontot[7]).ToString());
+                // form and in the single-value form.
+                a = (poisontot[1] != poisontot[2] ? "(" + Math.Floor(((double)poisontot[1] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[2] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[2] / 256) * poisontot[7] / 25).ToString());
+                b = (poisontot[4] != poisontot[5] ? "(" + Math.Floor(((double)poisontot[4] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[5] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[4] / 256) * poisontot[7] / 25).ToString());
 
                 // The length is converted from frames to seconds by dividing by 25, using integer
                 // division. For example, 75 gives 3 and 80 also gives 3.
@@ -1772,7 +1778,7 @@ namespace MedianRSU
             {
                 str2 = new string[] { "+", " to minimum poison damage over ", " seconds" };
 
-                a = (poisontot[1] != poisontot[2] ? "(" + Math.Floor(((double)poisontot[1] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[2] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[2] / 256) * poisontot[7]).ToString());
+                a = (poisontot[1] != poisontot[2] ? "(" + Math.Floor(((double)poisontot[1] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[2] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[2] / 256) * poisontot[7] / 25).ToString());
                 string time = (poisontot[7] != poisontot[8] ? "(" + (poisontot[7] / 25) + " to " + (poisontot[8] / 25) + ")" : (poisontot[7] / 25).ToString());
 
                 renderedProp.Add(new DescLine(str2[0] + a + str2[1] + time + str2[2], poisontot[9]));
@@ -1784,7 +1790,7 @@ namespace MedianRSU
             {
                 str2 = new string[] { "+", " to maximum poison damage over ", " seconds" };
 
-                a = (poisontot[4] != poisontot[5] ? "(" + Math.Floor(((double)poisontot[4] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[5] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[4] / 256) * poisontot[7]).ToString());
+                a = (poisontot[4] != poisontot[5] ? "(" + Math.Floor(((double)poisontot[4] / 256) * poisontot[7] / 25) + " to " + Math.Floor(((double)poisontot[5] / 256) * poisontot[7] / 25) + ")" : Math.Floor(((double)poisontot[4] / 256) * poisontot[7] / 25).ToString());
                 string time = (poisontot[7] != poisontot[8] ? "(" + (poisontot[7] / 25) + " to " + (poisontot[8] / 25) + ")" : (poisontot[7] / 25).ToString());
 
                 renderedProp.Add(new DescLine(str2[0] + a + str2[1] + time + str2[2], poisontot[9]));
@@ -2390,7 +2396,7 @@ namespace MedianRSU
                 case 7: ss = (min == max ? (double)max / (1 << opparam) + "%" + per : "(" + (double)min / (1 << opparam) + "-" + (double)max / (1 << opparam) + ")" + "%" + per); str3 = descstr2; break;
                 case 8: ss = (min == max ? ssign + (double)max / (1 << opparam) + "%" + per : ssign + "(" + (double)min / (1 << opparam) + "-" + (double)max / (1 << opparam) + ")" + "%" + per); str3 = descstr2; break;
                 case 9: ss = (min == max ? (double)max / (1 << opparam) + per : "(" + (double)min / (1 << opparam) + "-" + (double)max / (1 << opparam) + ")" + per); str3 = descstr2; break;
-                case 10: ss = (min == max ? Math.Ceiling(max / 1.28) + "%" + per : "(" + Math.Ceiling(min / 1.28) + "-" + Math.Ceiling(max / 1.28) + ")" + per); str3 = descstr2; break;
+                case 10: ss = (min == max ? Math.Ceiling(max / 1.28) + "%" + per : "(" + Math.Ceiling(min / 1.28) + "-" + Math.Ceiling(max / 1.28) + ")" + "%" + per); str3 = descstr2; break;
                 case 11:
                     // Repair rate: min units per 100 frames, reduced by their GCD. For example,
                     // min 20 gives gcd 20, so "Repairs 1 Durability in 5 Seconds". A template

@@ -100,7 +100,8 @@ namespace MedianRSU.Tests
 			Write(folder, "properties.txt", "code,stat{1-7},func{1-7},set{1-7},val{1-7}",
 				"code=ac|stat1=armorclass|func1=1", "code=str|stat1=strength|func1=1", "code=att|stat1=tohit|func1=1", "code=block|stat1=toblock|func1=1",
 				"code=dmg%|func1=7", "code=dmg-min|stat1=mindamage|func1=5", "code=dmg-max|stat1=maxdamage|func1=6",
-				"code=skill|stat1=item_singleskill|func1=22", "code=skill-rand|stat1=item_singleskill|func1=12");
+				"code=skill|stat1=item_singleskill|func1=22", "code=skill-rand|stat1=item_singleskill|func1=12",
+				"code=dmg-pois|stat1=poisonmindam|func1=15|stat2=poisonmaxdam|func2=16|stat3=poisonlength|func3=17", "code=pois-min|stat1=poisonmindam|func1=15|stat2=poisonlength|func2=17");
 			Write(folder, "itemstatcost.txt", "stat,id,descpriority,descfunc,descval,descstrpos,descstrneg,descstr2,dgrp,dgrpfunc,dgrpval,dgrpstrpos,dgrpstrneg,dgrpstr2,op,op param",
 				"stat=armorclass|id=31|descpriority=71|descfunc=1|descval=1|descstrpos=ModStr1i|descstrneg=ModStr1i",
 				"stat=strength|id=0|descpriority=67|descfunc=1|descval=1|descstrpos=ModStr1a|descstrneg=ModStr1a",
@@ -108,7 +109,8 @@ namespace MedianRSU.Tests
 				"stat=toblock|id=20|descpriority=134|descfunc=2|descval=1|descstrpos=ModStr3g|descstrneg=ModStr3g",
 				"stat=mindamage|id=21|descpriority=126|descfunc=1|descval=1|descstrpos=ModStr1g|descstrneg=ModStr1g",
 				"stat=maxdamage|id=22|descpriority=127|descfunc=1|descval=1|descstrpos=ModStr1f|descstrneg=ModStr1f",
-				"stat=item_singleskill|id=107|descpriority=81|descfunc=27|descval=1");
+				"stat=item_singleskill|id=107|descpriority=81|descfunc=27|descval=1",
+				"stat=poisonmindam|id=57|descpriority=92", "stat=poisonmaxdam|id=58", "stat=poisonlength|id=59");
 			return folder;
 		}
 	}
@@ -229,6 +231,14 @@ namespace MedianRSU.Tests
 			Assert.Equal("+1 To Random Skill (1-2) (Class Only)", desc("skill-rand", "1", 1, 2));
 			Assert.Equal("+1 To Magic Arrow (Amazon Only)", desc("skill", "2", 1, 1));
 			Assert.Equal("", desc("skill", "3", 1, 1));
+		}
+
+		[Fact]
+		public void PoisonDamageIsTheTotalOverItsLengthInSeconds()
+		{
+			TxtToXml converter = InFolder(Tables.Folder(), () => new TxtToXml());
+			Assert.Equal("Adds 6-12 poison damage over 3 seconds", converter.GetDesc(new[] { "dmg-pois" }, new[] { "75" }, new int[,] { { 512, 1024 } }).Trim());
+			Assert.Equal("+6 to minimum poison damage over 3 seconds", converter.GetDesc(new[] { "pois-min" }, new[] { "75" }, new int[,] { { 512, 512 } }).Trim());
 		}
 
 		[Fact]
