@@ -17,11 +17,7 @@ namespace MedianRSU
     SetOnly = 0x10,
 
     AllText = DescOnly | NameOnly | ItemOnly | SetOnly,
-    /// <summary>
-    /// This has the same value as AllRegexDesc (Regex | DescOnly | SetOnly = 0x13), not Regex |
-    /// AllText.
-    /// </summary>
-    AllRegexText = Regex | AllDesc,
+    AllRegexText = Regex | AllText,
     AllDesc = DescOnly | SetOnly,
     AllRegexDesc = Regex | AllDesc
   }

@@ -40,6 +40,12 @@ namespace MedianRSU
 			return func.Equals(other.func);
 		}
 		/// <summary>
+		/// Equal lines share their code, so the code alone gives the hash.
+		/// </summary>
+		public override int GetHashCode() {
+			return code.GetHashCode();
+		}
+		/// <summary>
 		/// Orders by stat, then code, then func.
 		/// </summary>
 		public int CompareTo(ISCLine comparee) {

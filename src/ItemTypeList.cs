@@ -103,7 +103,7 @@ namespace MedianRSU
                bool tempsw = list[i].GemSocketWeapon = typesGemSocket[code][0] == 1;
                bool temparm = list[i].GemSocketArmor = typesGemSocket[code][1] == 1;
                bool tempshld = list[i].GemSocketShield = typesGemSocket[code][2] == 1;
-               list[i].MultiGemSocket = tempsw | temparm & tempsw | tempshld & temparm | tempshld;
+               list[i].MultiGemSocket = (tempsw | temparm) & (tempsw | tempshld) & (temparm | tempshld);
                // The socket count is also limited by the type's own maxSock value.
                list[i].MaxSocket = Math.Min(typesGemSocket[code][3],dITT[code].maxSock);
                list[i].ToVerify = true;

@@ -172,6 +172,7 @@ namespace MedianRSU
 
 		private void CreateTable()
 		{
+			StreamReader sr1 = null, sr2 = null;
 			try
 			{
 				FileInfo f1 = new FileInfo(itemTypes_txt);
@@ -179,8 +180,8 @@ namespace MedianRSU
 
 				if (f1.Exists && f2.Exists)
 				{
-					StreamReader sr1 = new StreamReader(f2.OpenRead());
-					StreamReader sr2 = new StreamReader(f1.OpenRead());
+					sr1 = new StreamReader(f2.OpenRead());
+					sr2 = new StreamReader(f1.OpenRead());
 
 					XmlTextReader reader = new XmlTextReader(sr1);
 					// With no resolver, external entities and DTDs are not fetched from outside
@@ -328,6 +329,11 @@ namespace MedianRSU
 			{
 				table.Clear();
 				throw;
+			}
+			finally
+			{
+				if (sr1 != null) { sr1.Close(); }
+				if (sr2 != null) { sr2.Close(); }
 			}
 		}
 	}

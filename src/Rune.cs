@@ -61,6 +61,7 @@ namespace MedianRSU
 		// constructor
 		public Rune() {
 			name = "";
+			namestr = "";
 			code = "";
 			weaponDesc = "";
 			armorDesc = "";
