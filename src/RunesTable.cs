@@ -35,8 +35,7 @@ namespace MedianRSU
   class RunesTable
   {
     /// <summary>
-    /// Member order must match the colHeaders slots assigned in the header switch. Length stays
-    /// last because it sizes the header array.
+    /// Each member is a slot in colHeaders. Length stays last because it sizes the header array.
     /// </summary>
     enum ColNames
     {
@@ -127,59 +126,59 @@ namespace MedianRSU
           {
             switch (values[i].ToLower().Trim())
             {
-              case "name": colHeaders[0] = i; break;
-              case "complete": colHeaders[1] = i; break;
-              case "server": colHeaders[2] = i; break;
+              case "name": colHeaders[(int)ColNames.name] = i; break;
+              case "complete": colHeaders[(int)ColNames.complete] = i; break;
+              case "server": colHeaders[(int)ColNames.server] = i; break;
 
-              case "itype1": colHeaders[3] = i; break;
-              case "itype2": colHeaders[4] = i; break;
-              case "itype3": colHeaders[5] = i; break;
-              case "itype4": colHeaders[6] = i; break;
-              case "itype5": colHeaders[7] = i; break;
-              case "itype6": colHeaders[8] = i; break;
+              case "itype1": colHeaders[(int)ColNames.itype1] = i; break;
+              case "itype2": colHeaders[(int)ColNames.itype2] = i; break;
+              case "itype3": colHeaders[(int)ColNames.itype3] = i; break;
+              case "itype4": colHeaders[(int)ColNames.itype4] = i; break;
+              case "itype5": colHeaders[(int)ColNames.itype5] = i; break;
+              case "itype6": colHeaders[(int)ColNames.itype6] = i; break;
 
-              case "etype1": colHeaders[9] = i; break;
-              case "etype2": colHeaders[10] = i; break;
-              case "etype3": colHeaders[11] = i; break;
+              case "etype1": colHeaders[(int)ColNames.etype1] = i; break;
+              case "etype2": colHeaders[(int)ColNames.etype2] = i; break;
+              case "etype3": colHeaders[(int)ColNames.etype3] = i; break;
 
-              case "rune1": colHeaders[12] = i; break;
-              case "rune2": colHeaders[13] = i; break;
-              case "rune3": colHeaders[14] = i; break;
-              case "rune4": colHeaders[15] = i; break;
-              case "rune5": colHeaders[16] = i; break;
-              case "rune6": colHeaders[17] = i; break;
+              case "rune1": colHeaders[(int)ColNames.rune1] = i; break;
+              case "rune2": colHeaders[(int)ColNames.rune2] = i; break;
+              case "rune3": colHeaders[(int)ColNames.rune3] = i; break;
+              case "rune4": colHeaders[(int)ColNames.rune4] = i; break;
+              case "rune5": colHeaders[(int)ColNames.rune5] = i; break;
+              case "rune6": colHeaders[(int)ColNames.rune6] = i; break;
 
-              case "t1code1": colHeaders[18] = i; break;
-              case "t1code2": colHeaders[19] = i; break;
-              case "t1code3": colHeaders[20] = i; break;
-              case "t1code4": colHeaders[21] = i; break;
-              case "t1code5": colHeaders[22] = i; break;
-              case "t1code6": colHeaders[23] = i; break;
-              case "t1code7": colHeaders[24] = i; break;
+              case "t1code1": colHeaders[(int)ColNames.t1code1] = i; break;
+              case "t1code2": colHeaders[(int)ColNames.t1code2] = i; break;
+              case "t1code3": colHeaders[(int)ColNames.t1code3] = i; break;
+              case "t1code4": colHeaders[(int)ColNames.t1code4] = i; break;
+              case "t1code5": colHeaders[(int)ColNames.t1code5] = i; break;
+              case "t1code6": colHeaders[(int)ColNames.t1code6] = i; break;
+              case "t1code7": colHeaders[(int)ColNames.t1code7] = i; break;
 
-              case "t1param1": colHeaders[25] = i; break;
-              case "t1param2": colHeaders[26] = i; break;
-              case "t1param3": colHeaders[27] = i; break;
-              case "t1param4": colHeaders[28] = i; break;
-              case "t1param5": colHeaders[29] = i; break;
-              case "t1param6": colHeaders[30] = i; break;
-              case "t1param7": colHeaders[31] = i; break;
+              case "t1param1": colHeaders[(int)ColNames.t1param1] = i; break;
+              case "t1param2": colHeaders[(int)ColNames.t1param2] = i; break;
+              case "t1param3": colHeaders[(int)ColNames.t1param3] = i; break;
+              case "t1param4": colHeaders[(int)ColNames.t1param4] = i; break;
+              case "t1param5": colHeaders[(int)ColNames.t1param5] = i; break;
+              case "t1param6": colHeaders[(int)ColNames.t1param6] = i; break;
+              case "t1param7": colHeaders[(int)ColNames.t1param7] = i; break;
 
-              case "t1min1": colHeaders[32] = i; break;
-              case "t1min2": colHeaders[33] = i; break;
-              case "t1min3": colHeaders[34] = i; break;
-              case "t1min4": colHeaders[35] = i; break;
-              case "t1min5": colHeaders[36] = i; break;
-              case "t1min6": colHeaders[37] = i; break;
-              case "t1min7": colHeaders[38] = i; break;
+              case "t1min1": colHeaders[(int)ColNames.t1min1] = i; break;
+              case "t1min2": colHeaders[(int)ColNames.t1min2] = i; break;
+              case "t1min3": colHeaders[(int)ColNames.t1min3] = i; break;
+              case "t1min4": colHeaders[(int)ColNames.t1min4] = i; break;
+              case "t1min5": colHeaders[(int)ColNames.t1min5] = i; break;
+              case "t1min6": colHeaders[(int)ColNames.t1min6] = i; break;
+              case "t1min7": colHeaders[(int)ColNames.t1min7] = i; break;
 
-              case "t1max1": colHeaders[39] = i; break;
-              case "t1max2": colHeaders[40] = i; break;
-              case "t1max3": colHeaders[41] = i; break;
-              case "t1max4": colHeaders[42] = i; break;
-              case "t1max5": colHeaders[43] = i; break;
-              case "t1max6": colHeaders[44] = i; break;
-              case "t1max7": colHeaders[45] = i; break;
+              case "t1max1": colHeaders[(int)ColNames.t1max1] = i; break;
+              case "t1max2": colHeaders[(int)ColNames.t1max2] = i; break;
+              case "t1max3": colHeaders[(int)ColNames.t1max3] = i; break;
+              case "t1max4": colHeaders[(int)ColNames.t1max4] = i; break;
+              case "t1max5": colHeaders[(int)ColNames.t1max5] = i; break;
+              case "t1max6": colHeaders[(int)ColNames.t1max6] = i; break;
+              case "t1max7": colHeaders[(int)ColNames.t1max7] = i; break;
             }
           }
           // All columns are required, and maxcol gives the minimum row width.

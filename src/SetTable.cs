@@ -13,9 +13,8 @@ namespace MedianRSU
   class SetTable
   {
     /// <summary>
-    /// Member order must match the colHeaders slots assigned in the header switch, because rows are
-    /// read back through these values cast to int. Length is not a column; it sizes the header
-    /// array, so it must stay last.
+    /// Each member is a slot in colHeaders. Length is not a column; it sizes the header array, so it
+    /// must stay last.
     /// </summary>
     enum ColNames
     {
@@ -135,84 +134,84 @@ namespace MedianRSU
             // its last occurrence wins.
             switch (values[i].ToLower().Trim())
             {
-              case "index": colHeaders[0] = i; break;
-              case "name": colHeaders[1] = i; break;
+              case "index": colHeaders[(int)ColNames.index] = i; break;
+              case "name": colHeaders[(int)ColNames.name] = i; break;
 
-              case "fcode1": colHeaders[2] = i; break;
-              case "fcode2": colHeaders[3] = i; break;
-              case "fcode3": colHeaders[4] = i; break;
-              case "fcode4": colHeaders[5] = i; break;
-              case "fcode5": colHeaders[6] = i; break;
-              case "fcode6": colHeaders[7] = i; break;
-              case "fcode7": colHeaders[8] = i; break;
-              case "fcode8": colHeaders[9] = i; break;
+              case "fcode1": colHeaders[(int)ColNames.fcode1] = i; break;
+              case "fcode2": colHeaders[(int)ColNames.fcode2] = i; break;
+              case "fcode3": colHeaders[(int)ColNames.fcode3] = i; break;
+              case "fcode4": colHeaders[(int)ColNames.fcode4] = i; break;
+              case "fcode5": colHeaders[(int)ColNames.fcode5] = i; break;
+              case "fcode6": colHeaders[(int)ColNames.fcode6] = i; break;
+              case "fcode7": colHeaders[(int)ColNames.fcode7] = i; break;
+              case "fcode8": colHeaders[(int)ColNames.fcode8] = i; break;
 
-              case "fparam1": colHeaders[10] = i; break;
-              case "fparam2": colHeaders[11] = i; break;
-              case "fparam3": colHeaders[12] = i; break;
-              case "fparam4": colHeaders[13] = i; break;
-              case "fparam5": colHeaders[14] = i; break;
-              case "fparam6": colHeaders[15] = i; break;
-              case "fparam7": colHeaders[16] = i; break;
-              case "fparam8": colHeaders[17] = i; break;
+              case "fparam1": colHeaders[(int)ColNames.fparam1] = i; break;
+              case "fparam2": colHeaders[(int)ColNames.fparam2] = i; break;
+              case "fparam3": colHeaders[(int)ColNames.fparam3] = i; break;
+              case "fparam4": colHeaders[(int)ColNames.fparam4] = i; break;
+              case "fparam5": colHeaders[(int)ColNames.fparam5] = i; break;
+              case "fparam6": colHeaders[(int)ColNames.fparam6] = i; break;
+              case "fparam7": colHeaders[(int)ColNames.fparam7] = i; break;
+              case "fparam8": colHeaders[(int)ColNames.fparam8] = i; break;
 
-              case "fmin1": colHeaders[18] = i; break;
-              case "fmin2": colHeaders[19] = i; break;
-              case "fmin3": colHeaders[20] = i; break;
-              case "fmin4": colHeaders[21] = i; break;
-              case "fmin5": colHeaders[22] = i; break;
-              case "fmin6": colHeaders[23] = i; break;
-              case "fmin7": colHeaders[24] = i; break;
-              case "fmin8": colHeaders[25] = i; break;
+              case "fmin1": colHeaders[(int)ColNames.fmin1] = i; break;
+              case "fmin2": colHeaders[(int)ColNames.fmin2] = i; break;
+              case "fmin3": colHeaders[(int)ColNames.fmin3] = i; break;
+              case "fmin4": colHeaders[(int)ColNames.fmin4] = i; break;
+              case "fmin5": colHeaders[(int)ColNames.fmin5] = i; break;
+              case "fmin6": colHeaders[(int)ColNames.fmin6] = i; break;
+              case "fmin7": colHeaders[(int)ColNames.fmin7] = i; break;
+              case "fmin8": colHeaders[(int)ColNames.fmin8] = i; break;
 
-              case "fmax1": colHeaders[26] = i; break;
-              case "fmax2": colHeaders[27] = i; break;
-              case "fmax3": colHeaders[28] = i; break;
-              case "fmax4": colHeaders[29] = i; break;
-              case "fmax5": colHeaders[30] = i; break;
-              case "fmax6": colHeaders[31] = i; break;
-              case "fmax7": colHeaders[32] = i; break;
-              case "fmax8": colHeaders[33] = i; break;
+              case "fmax1": colHeaders[(int)ColNames.fmax1] = i; break;
+              case "fmax2": colHeaders[(int)ColNames.fmax2] = i; break;
+              case "fmax3": colHeaders[(int)ColNames.fmax3] = i; break;
+              case "fmax4": colHeaders[(int)ColNames.fmax4] = i; break;
+              case "fmax5": colHeaders[(int)ColNames.fmax5] = i; break;
+              case "fmax6": colHeaders[(int)ColNames.fmax6] = i; break;
+              case "fmax7": colHeaders[(int)ColNames.fmax7] = i; break;
+              case "fmax8": colHeaders[(int)ColNames.fmax8] = i; break;
 
-              case "pcode2a": colHeaders[34] = i; break;
-              case "pcode3a": colHeaders[35] = i; break;
-              case "pcode4a": colHeaders[36] = i; break;
-              case "pcode5a": colHeaders[37] = i; break;
+              case "pcode2a": colHeaders[(int)ColNames.pcode2a] = i; break;
+              case "pcode3a": colHeaders[(int)ColNames.pcode3a] = i; break;
+              case "pcode4a": colHeaders[(int)ColNames.pcode4a] = i; break;
+              case "pcode5a": colHeaders[(int)ColNames.pcode5a] = i; break;
 
-              case "pparam2a": colHeaders[38] = i; break;
-              case "pparam3a": colHeaders[39] = i; break;
-              case "pparam4a": colHeaders[40] = i; break;
-              case "pparam5a": colHeaders[41] = i; break;
+              case "pparam2a": colHeaders[(int)ColNames.pparam2a] = i; break;
+              case "pparam3a": colHeaders[(int)ColNames.pparam3a] = i; break;
+              case "pparam4a": colHeaders[(int)ColNames.pparam4a] = i; break;
+              case "pparam5a": colHeaders[(int)ColNames.pparam5a] = i; break;
 
-              case "pmin2a": colHeaders[42] = i; break;
-              case "pmin3a": colHeaders[43] = i; break;
-              case "pmin4a": colHeaders[44] = i; break;
-              case "pmin5a": colHeaders[45] = i; break;
+              case "pmin2a": colHeaders[(int)ColNames.pmin2a] = i; break;
+              case "pmin3a": colHeaders[(int)ColNames.pmin3a] = i; break;
+              case "pmin4a": colHeaders[(int)ColNames.pmin4a] = i; break;
+              case "pmin5a": colHeaders[(int)ColNames.pmin5a] = i; break;
 
-              case "pmax2a": colHeaders[46] = i; break;
-              case "pmax3a": colHeaders[47] = i; break;
-              case "pmax4a": colHeaders[48] = i; break;
-              case "pmax5a": colHeaders[49] = i; break;
+              case "pmax2a": colHeaders[(int)ColNames.pmax2a] = i; break;
+              case "pmax3a": colHeaders[(int)ColNames.pmax3a] = i; break;
+              case "pmax4a": colHeaders[(int)ColNames.pmax4a] = i; break;
+              case "pmax5a": colHeaders[(int)ColNames.pmax5a] = i; break;
 
-              case "pcode2b": colHeaders[50] = i; break;
-              case "pcode3b": colHeaders[51] = i; break;
-              case "pcode4b": colHeaders[52] = i; break;
-              case "pcode5b": colHeaders[53] = i; break;
+              case "pcode2b": colHeaders[(int)ColNames.pcode2b] = i; break;
+              case "pcode3b": colHeaders[(int)ColNames.pcode3b] = i; break;
+              case "pcode4b": colHeaders[(int)ColNames.pcode4b] = i; break;
+              case "pcode5b": colHeaders[(int)ColNames.pcode5b] = i; break;
 
-              case "pparam2b": colHeaders[54] = i; break;
-              case "pparam3b": colHeaders[55] = i; break;
-              case "pparam4b": colHeaders[56] = i; break;
-              case "pparam5b": colHeaders[57] = i; break;
+              case "pparam2b": colHeaders[(int)ColNames.pparam2b] = i; break;
+              case "pparam3b": colHeaders[(int)ColNames.pparam3b] = i; break;
+              case "pparam4b": colHeaders[(int)ColNames.pparam4b] = i; break;
+              case "pparam5b": colHeaders[(int)ColNames.pparam5b] = i; break;
 
-              case "pmin2b": colHeaders[58] = i; break;
-              case "pmin3b": colHeaders[59] = i; break;
-              case "pmin4b": colHeaders[60] = i; break;
-              case "pmin5b": colHeaders[61] = i; break;
+              case "pmin2b": colHeaders[(int)ColNames.pmin2b] = i; break;
+              case "pmin3b": colHeaders[(int)ColNames.pmin3b] = i; break;
+              case "pmin4b": colHeaders[(int)ColNames.pmin4b] = i; break;
+              case "pmin5b": colHeaders[(int)ColNames.pmin5b] = i; break;
 
-              case "pmax2b": colHeaders[62] = i; break;
-              case "pmax3b": colHeaders[63] = i; break;
-              case "pmax4b": colHeaders[64] = i; break;
-              case "pmax5b": colHeaders[65] = i; break;
+              case "pmax2b": colHeaders[(int)ColNames.pmax2b] = i; break;
+              case "pmax3b": colHeaders[(int)ColNames.pmax3b] = i; break;
+              case "pmax4b": colHeaders[(int)ColNames.pmax4b] = i; break;
+              case "pmax5b": colHeaders[(int)ColNames.pmax5b] = i; break;
             }
           }
           // Every column is required. maxcol becomes the highest header position, so a row only
