@@ -48,7 +48,7 @@ namespace MedianRSU
 			FileInfo gemsFile = new FileInfo(gemsTXT);
 			if (gemsFile.Exists)
 			{
-				StreamReader temp = new StreamReader(gemsFile.OpenRead());
+				StreamReader reader = new StreamReader(gemsFile.OpenRead());
 
 				try
 				{
@@ -67,7 +67,7 @@ namespace MedianRSU
 					// Find column data in header row
 					string line;
 					char[] delim = new char[] { '\t' };
-					string[] token = temp.ReadLine().Split(delim);
+					string[] token = reader.ReadLine().Split(delim);
 					for (int i = 0; i < token.Length; i++)
 					{
 						// Header names match case-insensitively and ignore surrounding spaces, so
@@ -219,7 +219,7 @@ namespace MedianRSU
 					}
 
 					// Read rest of file and dump all data into the table
-					while ((line = temp.ReadLine()) != null)
+					while ((line = reader.ReadLine()) != null)
 					{
 						// The split stops at largestColIndex + 2 fields, so columns past the last
 						// one used stay joined in a final field. With +2, the field at
@@ -229,8 +229,6 @@ namespace MedianRSU
 						// Rows with too few fields or an empty code are skipped without error.
 						if (token.Length > largestColIndex && token[ColIndex[(int)ColNames.code]] != "")
 						{
-							string v60;
-
 							Int32 val;
 							string key = token[ColIndex[(int)ColNames.code]];
 							// A repeated code replaces the earlier row's entry.
@@ -251,59 +249,41 @@ namespace MedianRSU
 							table[key].modcodes[2] = token[ColIndex[(int)ColNames.shieldMod3Code]];
 
 							table[key].modparaw[0] = token[ColIndex[(int)ColNames.weaponMod1Param]];
-							v60 = token[ColIndex[(int)ColNames.weaponMod1Min]];
 							// Blank, non-numeric or out-of-range values become 0.
-							table[key].modargw[0, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.weaponMod1Max]];
-							table[key].modargw[0, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargw[0, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.weaponMod1Min]], out val) ? val : 0;
+							table[key].modargw[0, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.weaponMod1Max]], out val) ? val : 0;
 
 							table[key].modparaw[1] = token[ColIndex[(int)ColNames.weaponMod2Param]];
-							v60 = token[ColIndex[(int)ColNames.weaponMod2Min]];
-							table[key].modargw[1, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.weaponMod2Max]];
-							table[key].modargw[1, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargw[1, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.weaponMod2Min]], out val) ? val : 0;
+							table[key].modargw[1, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.weaponMod2Max]], out val) ? val : 0;
 
 							table[key].modparaw[2] = token[ColIndex[(int)ColNames.weaponMod3Param]];
-							v60 = token[ColIndex[(int)ColNames.weaponMod3Min]];
-							table[key].modargw[2, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.weaponMod3Max]];
-							table[key].modargw[2, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargw[2, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.weaponMod3Min]], out val) ? val : 0;
+							table[key].modargw[2, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.weaponMod3Max]], out val) ? val : 0;
 
 							table[key].modparah[0] = token[ColIndex[(int)ColNames.helmMod1Param]];
-							v60 = token[ColIndex[(int)ColNames.helmMod1Min]];
-							table[key].modargh[0, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.helmMod1Max]];
-							table[key].modargh[0, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargh[0, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.helmMod1Min]], out val) ? val : 0;
+							table[key].modargh[0, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.helmMod1Max]], out val) ? val : 0;
 
 							table[key].modparah[1] = token[ColIndex[(int)ColNames.helmMod2Param]];
-							v60 = token[ColIndex[(int)ColNames.helmMod2Min]];
-							table[key].modargh[1, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.helmMod2Max]];
-							table[key].modargh[1, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargh[1, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.helmMod2Min]], out val) ? val : 0;
+							table[key].modargh[1, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.helmMod2Max]], out val) ? val : 0;
 
 							table[key].modparah[2] = token[ColIndex[(int)ColNames.helmMod3Param]];
-							v60 = token[ColIndex[(int)ColNames.helmMod3Min]];
-							table[key].modargh[2, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.helmMod3Max]];
-							table[key].modargh[2, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargh[2, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.helmMod3Min]], out val) ? val : 0;
+							table[key].modargh[2, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.helmMod3Max]], out val) ? val : 0;
 
 							table[key].modparas[0] = token[ColIndex[(int)ColNames.shieldMod1Param]];
-							v60 = token[ColIndex[(int)ColNames.shieldMod1Min]];
-							table[key].modargs[0, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.shieldMod1Max]];
-							table[key].modargs[0, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargs[0, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.shieldMod1Min]], out val) ? val : 0;
+							table[key].modargs[0, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.shieldMod1Max]], out val) ? val : 0;
 
 							table[key].modparas[1] = token[ColIndex[(int)ColNames.shieldMod2Param]];
-							v60 = token[ColIndex[(int)ColNames.shieldMod2Min]];
-							table[key].modargs[1, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.shieldMod2Max]];
-							table[key].modargs[1, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargs[1, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.shieldMod2Min]], out val) ? val : 0;
+							table[key].modargs[1, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.shieldMod2Max]], out val) ? val : 0;
 
 							table[key].modparas[2] = token[ColIndex[(int)ColNames.shieldMod3Param]];
-							v60 = token[ColIndex[(int)ColNames.shieldMod3Min]];
-							table[key].modargs[2, 0] = Int32.TryParse(v60, out val) ? val : 0;
-							v60 = token[ColIndex[(int)ColNames.shieldMod3Max]];
-							table[key].modargs[2, 1] = Int32.TryParse(v60, out val) ? val : 0;
+							table[key].modargs[2, 0] = Int32.TryParse(token[ColIndex[(int)ColNames.shieldMod3Min]], out val) ? val : 0;
+							table[key].modargs[2, 1] = Int32.TryParse(token[ColIndex[(int)ColNames.shieldMod3Max]], out val) ? val : 0;
 						}
 					}
 				}
@@ -312,7 +292,7 @@ namespace MedianRSU
 				{
 					// Runs on every exit path, including the header exception, so the file handle
 					// is released.
-					temp.Close();
+					reader.Close();
 				}
 			}
 			else
