@@ -1500,11 +1500,11 @@ namespace MedianRSU
             // [6] is the description priority. An index of -1 means the stat is absent. poisontot
             // also uses [6] for the index of the length stat, [7] and [8] for the length range,
             // and [9] for the priority.
-            int[] minlight = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
+            int[] damage = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
             int[] fire = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
-            int[] cold = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
+            int[] magic = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
             int[] lightning = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
-            int[] poison = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
+            int[] cold = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
             int[] poisontot = { -1, 0, 0, -1, 0, 0, -1, 0, 0, 0 };
 
             for (int i = 0; i < props.Count; i++)
@@ -1513,16 +1513,16 @@ namespace MedianRSU
                 {
                     switch (props[i].stat)
                     {
-                        case "mindamage": minlight[0] = i; minlight[1] = props[i].min; minlight[2] = props[i].max; minlight[6] = iscTable.table[props[i].stat].descpriority; break;
-                        case "maxdamage": minlight[3] = i; minlight[4] = props[i].min; minlight[5] = props[i].max; break;
+                        case "mindamage": damage[0] = i; damage[1] = props[i].min; damage[2] = props[i].max; damage[6] = iscTable.table[props[i].stat].descpriority; break;
+                        case "maxdamage": damage[3] = i; damage[4] = props[i].min; damage[5] = props[i].max; break;
                         case "firemindam": fire[0] = i; fire[1] = props[i].min; fire[2] = props[i].max; fire[6] = iscTable.table[props[i].stat].descpriority; break;
                         case "firemaxdam": fire[3] = i; fire[4] = props[i].min; fire[5] = props[i].max; break;
                         case "lightmindam": lightning[0] = i; lightning[1] = props[i].min; lightning[2] = props[i].max; lightning[6] = iscTable.table[props[i].stat].descpriority; break;
                         case "lightmaxdam": lightning[3] = i; lightning[4] = props[i].min; lightning[5] = props[i].max; break;
-                        case "magicmindam": cold[0] = i; cold[1] = props[i].min; cold[2] = props[i].max; cold[6] = iscTable.table[props[i].stat].descpriority; break;
-                        case "magicmaxdam": cold[3] = i; cold[4] = props[i].min; cold[5] = props[i].max; break;
-                        case "coldmindam": poison[0] = i; poison[1] = props[i].min; poison[2] = props[i].max; poison[6] = iscTable.table[props[i].stat].descpriority; break;
-                        case "coldmaxdam": poison[3] = i; poison[4] = props[i].min; poison[5] = props[i].max; break;
+                        case "magicmindam": magic[0] = i; magic[1] = props[i].min; magic[2] = props[i].max; magic[6] = iscTable.table[props[i].stat].descpriority; break;
+                        case "magicmaxdam": magic[3] = i; magic[4] = props[i].min; magic[5] = props[i].max; break;
+                        case "coldmindam": cold[0] = i; cold[1] = props[i].min; cold[2] = props[i].max; cold[6] = iscTable.table[props[i].stat].descpriority; break;
+                        case "coldmaxdam": cold[3] = i; cold[4] = props[i].min; cold[5] = props[i].max; break;
                         case "poisonmindam": poisontot[0] = i; poisontot[1] = props[i].min; poisontot[2] = props[i].max; poisontot[9] = iscTable.table[props[i].stat].descpriority; break;
                         case "poisonmaxdam": poisontot[3] = i; poisontot[4] = props[i].min; poisontot[5] = props[i].max; break;
                         case "poisonlength": poisontot[6] = i; poisontot[7] = props[i].min; poisontot[8] = props[i].max; break;
@@ -1537,7 +1537,7 @@ namespace MedianRSU
             // A min/max pair is shown as one combined line only when both halves are present. The
             // indices of both halves are queued for deletion so they are not rendered again as
             // separate lines below.
-            if (minlight[0] >= 0 && minlight[3] >= 0)
+            if (damage[0] >= 0 && damage[3] >= 0)
             {
                 // The table strings are split on "%d"/"%s" into at most 3 literal pieces, and the
                 // values go between them. If the key is missing, built-in English text is used. A
@@ -1545,8 +1545,8 @@ namespace MedianRSU
                 str = tbl.table.ContainsKey("strModMinDamageRange") ? tbl.table["strModMinDamageRange"].Split(sep, 3, StringSplitOptions.None) : new string[] { "Adds ", "-", " damage." };
                 str2 = tbl.table.ContainsKey("strModMinDamage") ? tbl.table["strModMinDamage"].Split(sep, 2, StringSplitOptions.None) : new string[] { "+", " damage." };
 
-                a = (minlight[1] != minlight[2] ? "(" + minlight[1] + " to " + minlight[2] + ")" : minlight[1].ToString());
-                b = (minlight[4] != minlight[5] ? "(" + minlight[4] + " to " + minlight[5] + ")" : minlight[4].ToString());
+                a = (damage[1] != damage[2] ? "(" + damage[1] + " to " + damage[2] + ")" : damage[1].ToString());
+                b = (damage[4] != damage[5] ? "(" + damage[4] + " to " + damage[5] + ")" : damage[4].ToString());
 
                 // If the min and max parts render differently, the range template is used ("Adds
                 // a-b damage"). If they render the same, the single-value template is used ("+a
@@ -1571,30 +1571,30 @@ namespace MedianRSU
                     }
                 }
 
-                renderedProp.Add(new DescLine(str[0], minlight[6]));
-                listTodelete.Add(minlight[0]);
-                listTodelete.Add(minlight[3]);
+                renderedProp.Add(new DescLine(str[0], damage[6]));
+                listTodelete.Add(damage[0]);
+                listTodelete.Add(damage[3]);
 
                 // Flat min damage is added to columns 4/5 and flat max damage to columns 6/7 of
                 // the one-hand, two-hand and missile damage rows. This lets the item stat block
                 // show the boosted base damage.
-                itemDesc.itemStatsNumNew[1, 4] += minlight[1];
-                itemDesc.itemStatsNumNew[1, 5] += minlight[2];
+                itemDesc.itemStatsNumNew[1, 4] += damage[1];
+                itemDesc.itemStatsNumNew[1, 5] += damage[2];
 
-                itemDesc.itemStatsNumNew[2, 4] += minlight[1];
-                itemDesc.itemStatsNumNew[2, 5] += minlight[2];
+                itemDesc.itemStatsNumNew[2, 4] += damage[1];
+                itemDesc.itemStatsNumNew[2, 5] += damage[2];
 
-                itemDesc.itemStatsNumNew[3, 4] += minlight[1];
-                itemDesc.itemStatsNumNew[3, 5] += minlight[2];
+                itemDesc.itemStatsNumNew[3, 4] += damage[1];
+                itemDesc.itemStatsNumNew[3, 5] += damage[2];
 
-                itemDesc.itemStatsNumNew[1, 6] += minlight[4];
-                itemDesc.itemStatsNumNew[1, 7] += minlight[5];
+                itemDesc.itemStatsNumNew[1, 6] += damage[4];
+                itemDesc.itemStatsNumNew[1, 7] += damage[5];
 
-                itemDesc.itemStatsNumNew[2, 6] += minlight[4];
-                itemDesc.itemStatsNumNew[2, 7] += minlight[5];
+                itemDesc.itemStatsNumNew[2, 6] += damage[4];
+                itemDesc.itemStatsNumNew[2, 7] += damage[5];
 
-                itemDesc.itemStatsNumNew[3, 6] += minlight[4];
-                itemDesc.itemStatsNumNew[3, 7] += minlight[5];
+                itemDesc.itemStatsNumNew[3, 6] += damage[4];
+                itemDesc.itemStatsNumNew[3, 7] += damage[5];
             }
 
             if (fire[0] >= 0 && fire[3] >= 0)
@@ -1663,10 +1663,43 @@ namespace MedianRSU
                 listTodelete.Add(lightning[3]);
             }
 
-            if (cold[0] >= 0 && cold[3] >= 0)
+            if (magic[0] >= 0 && magic[3] >= 0)
             {
                 str = tbl.table.ContainsKey("strModMagicDamageRange") ? tbl.table["strModMagicDamageRange"].Split(sep, 3, StringSplitOptions.None) : new string[] { "Adds ", "-", " magic damage." };
                 str2 = tbl.table.ContainsKey("strModMagicDamage") ? tbl.table["strModMagicDamage"].Split(sep, 2, StringSplitOptions.None) : new string[] { "+", " magic damage." };
+
+                a = (magic[1] != magic[2] ? "(" + magic[1] + " to " + magic[2] + ")" : magic[1].ToString());
+                b = (magic[4] != magic[5] ? "(" + magic[4] + " to " + magic[5] + ")" : magic[4].ToString());
+
+                if (a != b)
+                {
+                    switch (str.Length)
+                    {
+                        case 1: str[0] += a; break;
+                        case 2: str[0] += a + str[1] + b; break;
+                        case 3: str[0] += (a + str[1] + b + str[2]); break;
+                        default: str[0] = ""; break;
+                    }
+                }
+                else
+                {
+                    switch (str2.Length)
+                    {
+                        case 1: str[0] = str2[0] + a; break;
+                        case 2: str[0] = str2[0] + a + str2[1]; break;
+                        default: str[0] = ""; break;
+                    }
+                }
+              
+                renderedProp.Add(new DescLine(str[0], magic[6]));
+                listTodelete.Add(magic[0]);
+                listTodelete.Add(magic[3]);
+            }
+
+            if (cold[0] >= 0 && cold[3] >= 0)
+            {
+                str = tbl.table.ContainsKey("strModColdDamageRange") ? tbl.table["strModColdDamageRange"].Split(sep, 3, StringSplitOptions.None) : new string[] { "Adds ", "-", " cold damage." };
+                str2 = tbl.table.ContainsKey("strModColdDamage") ? tbl.table["strModColdDamage"].Split(sep, 2, StringSplitOptions.None) : new string[] { "+", " cold damage." };
 
                 a = (cold[1] != cold[2] ? "(" + cold[1] + " to " + cold[2] + ")" : cold[1].ToString());
                 b = (cold[4] != cold[5] ? "(" + cold[4] + " to " + cold[5] + ")" : cold[4].ToString());
@@ -1690,43 +1723,10 @@ namespace MedianRSU
                         default: str[0] = ""; break;
                     }
                 }
-              
+
                 renderedProp.Add(new DescLine(str[0], cold[6]));
                 listTodelete.Add(cold[0]);
                 listTodelete.Add(cold[3]);
-            }
-
-            if (poison[0] >= 0 && poison[3] >= 0)
-            {
-                str = tbl.table.ContainsKey("strModColdDamageRange") ? tbl.table["strModColdDamageRange"].Split(sep, 3, StringSplitOptions.None) : new string[] { "Adds ", "-", " cold damage." };
-                str2 = tbl.table.ContainsKey("strModColdDamage") ? tbl.table["strModColdDamage"].Split(sep, 2, StringSplitOptions.None) : new string[] { "+", " cold damage." };
-
-                a = (poison[1] != poison[2] ? "(" + poison[1] + " to " + poison[2] + ")" : poison[1].ToString());
-                b = (poison[4] != poison[5] ? "(" + poison[4] + " to " + poison[5] + ")" : poison[4].ToString());
-
-                if (a != b)
-                {
-                    switch (str.Length)
-                    {
-                        case 1: str[0] += a; break;
-                        case 2: str[0] += a + str[1] + b; break;
-                        case 3: str[0] += (a + str[1] + b + str[2]); break;
-                        default: str[0] = ""; break;
-                    }
-                }
-                else
-                {
-                    switch (str2.Length)
-                    {
-                        case 1: str[0] = str2[0] + a; break;
-                        case 2: str[0] = str2[0] + a + str2[1]; break;
-                        default: str[0] = ""; break;
-                    }
-                }
-
-                renderedProp.Add(new DescLine(str[0], poison[6]));
-                listTodelete.Add(poison[0]);
-                listTodelete.Add(poison[3]);
             }
 
             // The full poison line needs the min, the max and the length. With only one of min or
