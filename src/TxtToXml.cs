@@ -1337,7 +1337,7 @@ namespace MedianRSU
         /// </summary>
         public string GetDesc(string[] prop, string[] param, int[,] arg, ItemDesc itemDesc)
         {
-            StringBuilder gglol = new StringBuilder("");
+            StringBuilder text = new StringBuilder("");
             List<DescLine> renderedProp = new List<DescLine>();
             List<ISCLine> props = new List<ISCLine>();
 
@@ -1958,12 +1958,12 @@ namespace MedianRSU
                         // group description fields instead of its own.
                         if (ii.dgrp > 0 && l_num[ii.dgrp] == 0)
                         {
-                            s = FunctionY(props[i].param, props[i].min, props[i].max, ii.dgrpfunc, ii.dgrpval, ii.dgrpstrpos, ii.dgrpstrneg, ii.dgrpstr2, opparam);
+                            s = FormatStat(props[i].param, props[i].min, props[i].max, ii.dgrpfunc, ii.dgrpval, ii.dgrpstrpos, ii.dgrpstrneg, ii.dgrpstr2, opparam);
                         }
 
                         else
                         {
-                            s = FunctionY(props[i].param, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
+                            s = FormatStat(props[i].param, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
                         }
 
                         int pr = ii.descpriority;
@@ -2027,7 +2027,7 @@ namespace MedianRSU
                         }
                         pr = ii.descpriority;
 
-                        s = FunctionY(props[i].param, props[i].min, props[i].max, ii.descfunc, ii.descval, s, s, ii.descstr2, opparam);
+                        s = FormatStat(props[i].param, props[i].min, props[i].max, ii.descfunc, ii.descval, s, s, ii.descstr2, opparam);
                         if (s != "")
                         {
                             renderedProp.Add(new DescLine(s, pr));
@@ -2060,7 +2060,7 @@ namespace MedianRSU
                         }
 
                         pr = ii.descpriority;
-                        s = FunctionY(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
+                        s = FormatStat(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
                         if (s != "")
                         {
                             renderedProp.Add(new DescLine(s, pr));
@@ -2083,7 +2083,7 @@ namespace MedianRSU
 
                             s = skillsTable.list[props[i].min].skilldesc;
 
-                            s = FunctionY(s, pr, pr, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, charStatsTable.table.ContainsKey(skillsTable.list[props[i].min].charclass) ? charStatsTable.table[skillsTable.list[props[i].min].charclass].classOnly : "", opparam);
+                            s = FormatStat(s, pr, pr, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, charStatsTable.table.ContainsKey(skillsTable.list[props[i].min].charclass) ? charStatsTable.table[skillsTable.list[props[i].min].charclass].classOnly : "", opparam);
                         }
                         else
                         {
@@ -2107,7 +2107,7 @@ namespace MedianRSU
                             }
 
                             s = sk == "" ? "(Class Only)" : charStatsTable.table.ContainsKey(sk) ? charStatsTable.table[sk].classOnly : "";
-                            s = FunctionY((pr).ToString(), props[i].min, props[i].max, ii.descfunc, ii.descval, s, s, s, opparam);
+                            s = FormatStat((pr).ToString(), props[i].min, props[i].max, ii.descfunc, ii.descval, s, s, s, opparam);
 
                         }
 
@@ -2133,7 +2133,7 @@ namespace MedianRSU
                         }
 
                         b = (tbl.table.ContainsKey("Socketable") ? tbl.table["Socketable"] : "Socketed");
-                        s = FunctionY(props[i].param, props[i].min, props[i].max, 3, 2, b, b, "", opparam);
+                        s = FormatStat(props[i].param, props[i].min, props[i].max, 3, 2, b, b, "", opparam);
 
                         pr = 0;
                         if (s != "")
@@ -2160,7 +2160,7 @@ namespace MedianRSU
                             s = skillComp == null ? "" : skillComp.skilldesc;
                         }
 
-                        s = FunctionY(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
+                        s = FormatStat(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
 
                         pr = ii.descpriority;
                         if (s != "")
@@ -2180,7 +2180,7 @@ namespace MedianRSU
 
                         ii = iscTable.table[props[i].stat];
 
-                        s = FunctionY(props[i].param, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
+                        s = FormatStat(props[i].param, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
 
                         pr = ii.descpriority;
                         if (s != "")
@@ -2208,7 +2208,7 @@ namespace MedianRSU
 
                         // func 21 uses val as the class number and shows that class's all-skills
                         // text.
-                        s = FunctionY(charStatsTable.table[s].skillAll, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
+                        s = FormatStat(charStatsTable.table[s].skillAll, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
                         pr = ii.descpriority;
                         if (s != "")
                         {
@@ -2244,7 +2244,7 @@ namespace MedianRSU
                             pr = skillComp.id;
                         }
 
-                        s = FunctionY(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, charStatsTable.table.ContainsKey(skillsTable.list[pr].charclass) ? charStatsTable.table[skillsTable.list[pr].charclass].classOnly : "", opparam);
+                        s = FormatStat(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, charStatsTable.table.ContainsKey(skillsTable.list[pr].charclass) ? charStatsTable.table[skillsTable.list[pr].charclass].classOnly : "", opparam);
                         pr = ii.descpriority;
                         if (s != "")
                         {
@@ -2324,7 +2324,7 @@ namespace MedianRSU
                             break;
                         }
 
-                        s = (ii.dgrp > 0 && l_num[ii.dgrp] == 0) ? FunctionY(s, props[i].min, props[i].max, ii.dgrpfunc, ii.dgrpval, ii.dgrpstrpos, ii.dgrpstrneg, ii.dgrpstr2, opparam) : FunctionY(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
+                        s = (ii.dgrp > 0 && l_num[ii.dgrp] == 0) ? FormatStat(s, props[i].min, props[i].max, ii.dgrpfunc, ii.dgrpval, ii.dgrpstrpos, ii.dgrpstrneg, ii.dgrpstr2, opparam) : FormatStat(s, props[i].min, props[i].max, ii.descfunc, ii.descval, ii.descstrpos, ii.descstrneg, ii.descstr2, opparam);
                         pr = ii.descpriority;
                         if (s != "")
                         {
@@ -2342,13 +2342,13 @@ namespace MedianRSU
             {
                 if (dl.render)
                 {
-                    gglol.Append(dl.desc + "\r\n");
+                    text.Append(dl.desc + "\r\n");
                 }
             }
 
             // Doubled percent signs from table strings collapse to one, and the trailing line
             // break is dropped.
-            return gglol.ToString().Replace("%%", "%").TrimEnd();
+            return text.ToString().Replace("%%", "%").TrimEnd();
         }
 
 
@@ -2358,7 +2358,7 @@ namespace MedianRSU
         /// positive string is used when max &gt; 0, otherwise the negative one. An empty result
         /// means no line.
         /// </summary>
-        public string FunctionY(string para1, int min, int max, int descfunc, int descval, string descstrpos, string descstrneg, string descstr2, int opparam)
+        public string FormatStat(string para1, int min, int max, int descfunc, int descval, string descstrpos, string descstrneg, string descstr2, int opparam)
         {
             if (min == max && min == 0 && para1 == "")
                 return "";
