@@ -88,11 +88,10 @@ namespace MedianRSU
             Dictionary<string, Rune> rs = new Dictionary<string, Rune>();
             List<Item> items = new List<Item>();
             Dictionary<string, Set> setItms = new Dictionary<string, Set>();
-            Rune r = new Rune();
             Rune runeLocal;
             RuneWord runeword;
             SetItems setItm;
-            Unique runeunique;
+            Unique unique;
             Set set;
 
 
@@ -369,148 +368,148 @@ namespace MedianRSU
                 }
             }
 
-            ItemDesc runeDesc;
+            ItemDesc uniqueDesc;
 
             ItemDesc.SetItemStats(tbl);
 
             foreach (UniqueItemsItem ri in uniqueTable.list)
             {
-                runeunique = new Unique();
-                runeDesc = new ItemDesc();
+                unique = new Unique();
+                uniqueDesc = new ItemDesc();
 
 
 
-                runeunique.rus = 1;
+                unique.rus = 1;
 
-                runeunique.lvlReq = ri.levelreq;
-                runeunique.name = ri.index;
+                unique.lvlReq = ri.levelreq;
+                unique.name = ri.index;
 
                 if (itemTable.table.ContainsKey(ri.code))
                 {
                     ItemItem ii = itemTable.table[ri.code];
                     // invcasenbr is the number of inventory cells, and it later caps the socket
                     // count. For example, a 2 x 3 item allows at most 6 sockets.
-                    runeDesc.invcasenbr = ii.invheight * ii.invwidth;
+                    uniqueDesc.invcasenbr = ii.invheight * ii.invwidth;
 
                     // The grade is a single bit chosen from the first "(n)" or "(Sacred)" tag
                     // found in the base item name or the unique's index. Items with no tag get
                     // 128. The checks run in order, so "(1)" wins over later tags.
                     if (ii.namestr.Contains("(1)") || ri.index.Contains("(1)"))
                     {
-                        runeunique.grade = 1;
+                        unique.grade = 1;
                     }
 
                     else if (ii.namestr.Contains("(2)") || ri.index.Contains("(2)"))
                     {
-                        runeunique.grade = 2;
+                        unique.grade = 2;
                     }
 
                     else if (ii.namestr.Contains("(3)") || ri.index.Contains("(3)"))
                     {
-                        runeunique.grade = 4;
+                        unique.grade = 4;
                     }
 
                     else if (ii.namestr.Contains("(4)") || ri.index.Contains("(4)"))
                     {
-                        runeunique.grade = 8;
+                        unique.grade = 8;
                     }
 
                     else if (ii.namestr.Contains("(5)") || ri.index.Contains("(5)"))
                     {
-                        runeunique.grade = 16;
+                        unique.grade = 16;
                     }
                     else if (ii.namestr.Contains("(6)") || ri.index.Contains("(6)"))
                     {
-                        runeunique.grade = 32;
+                        unique.grade = 32;
                     }
 
                     else if (ii.namestr.Contains("(Sacred)") || ri.index.Contains("(Sacred)"))
                     {
-                        runeunique.grade = 64;
+                        unique.grade = 64;
                     }
 
                     else
                     {
-                        runeunique.grade = 128;
+                        unique.grade = 128;
                     }
 
                     // Base items marked skipname get no base name. Their type then supplies one,
                     // and charms get their inventory size appended, for example "Charm [1 x 3]".
-                    runeunique.itemName = ii.skipname ? "" : ii.namestr;
-                    runeunique.itemFlag = new Tools.Flags(0, 0, 0, 0);
-                    runeunique.classFlag = 0;
+                    unique.itemName = ii.skipname ? "" : ii.namestr;
+                    unique.itemFlag = new Tools.Flags(0, 0, 0, 0);
+                    unique.classFlag = 0;
                     if (ii.type != "" && itemTypeList.table.ContainsKey(ii.type))
                     {
-                        if (runeunique.itemName == "")
+                        if (unique.itemName == "")
                         {
-                            runeunique.itemName = ItemType.SIsCharm(itemTypeList.table[ii.type]);
+                            unique.itemName = ItemType.SIsCharm(itemTypeList.table[ii.type]);
                         }
-                        if (runeunique.itemName == "Charm")
+                        if (unique.itemName == "Charm")
                         {
-                            runeunique.itemName += " [" + ii.invwidth + " x " + ii.invheight + "]";
+                            unique.itemName += " [" + ii.invwidth + " x " + ii.invheight + "]";
                         }
-                        runeunique.itemFlag |= itemTypeList.table[ii.type].FlagSelf;
-                        runeunique.classFlag |= itemTypeList.table[ii.type].ClassFlag;
+                        unique.itemFlag |= itemTypeList.table[ii.type].FlagSelf;
+                        unique.classFlag |= itemTypeList.table[ii.type].ClassFlag;
                     }
                     if (ii.type2 != "" && itemTypeList.table.ContainsKey(ii.type2))
                     {
-                        if (runeunique.itemName == "")
+                        if (unique.itemName == "")
                         {
-                            runeunique.itemName = ItemType.SIsCharm(itemTypeList.table[ii.type2]);
+                            unique.itemName = ItemType.SIsCharm(itemTypeList.table[ii.type2]);
                         }
-                        if (runeunique.itemName == "Charm")
+                        if (unique.itemName == "Charm")
                         {
-                            runeunique.itemName += " [" + ii.invwidth + " x " + ii.invheight + "]";
+                            unique.itemName += " [" + ii.invwidth + " x " + ii.invheight + "]";
                         }
-                        runeunique.itemFlag |= itemTypeList.table[ii.type2].FlagSelf;
-                        runeunique.classFlag |= itemTypeList.table[ii.type2].ClassFlag;
+                        unique.itemFlag |= itemTypeList.table[ii.type2].FlagSelf;
+                        unique.classFlag |= itemTypeList.table[ii.type2].ClassFlag;
                     }
 
-                    runeDesc.itemStatsNum[0, 0] = ii.minac;
-                    runeDesc.itemStatsNum[0, 1] = ii.maxac;
+                    uniqueDesc.itemStatsNum[0, 0] = ii.minac;
+                    uniqueDesc.itemStatsNum[0, 1] = ii.maxac;
 
-                    runeDesc.itemStatsNum[1, 0] = ii.mindam;
-                    runeDesc.itemStatsNum[1, 1] = ii.maxdam;
+                    uniqueDesc.itemStatsNum[1, 0] = ii.mindam;
+                    uniqueDesc.itemStatsNum[1, 1] = ii.maxdam;
 
-                    runeDesc.itemStatsNum[2, 0] = ii._2handmindam;
-                    runeDesc.itemStatsNum[2, 1] = ii._2handmaxdam;
+                    uniqueDesc.itemStatsNum[2, 0] = ii._2handmindam;
+                    uniqueDesc.itemStatsNum[2, 1] = ii._2handmaxdam;
 
-                    runeDesc.itemStatsNum[3, 0] = ii.minmisdam;
-                    runeDesc.itemStatsNum[3, 1] = ii.maxmisdam;
+                    uniqueDesc.itemStatsNum[3, 0] = ii.minmisdam;
+                    uniqueDesc.itemStatsNum[3, 1] = ii.maxmisdam;
 
-                    runeDesc.itemStatsNum[7, 0] = ii.durability;
-                    runeDesc.itemStatsNum[7, 1] = ii.durability;
+                    uniqueDesc.itemStatsNum[7, 0] = ii.durability;
+                    uniqueDesc.itemStatsNum[7, 1] = ii.durability;
 
-                    runeDesc.itemStatsNum[8, 0] = ii.block;
-                    runeDesc.itemStatsNum[8, 1] = ii.block;
+                    uniqueDesc.itemStatsNum[8, 0] = ii.block;
+                    uniqueDesc.itemStatsNum[8, 1] = ii.block;
 
-                    runeDesc.itemStatsNum[6, 0] = ii.reqdex;
-                    runeDesc.itemStatsNum[6, 1] = ii.reqdex;
+                    uniqueDesc.itemStatsNum[6, 0] = ii.reqdex;
+                    uniqueDesc.itemStatsNum[6, 1] = ii.reqdex;
 
-                    runeDesc.itemStatsNum[5, 0] = ii.reqstr;
-                    runeDesc.itemStatsNum[5, 1] = ii.reqstr;
+                    uniqueDesc.itemStatsNum[5, 0] = ii.reqstr;
+                    uniqueDesc.itemStatsNum[5, 1] = ii.reqstr;
 
-                    runeDesc.itemStatsNum[4, 0] = ii.levelreq;
-                    runeDesc.itemStatsNum[4, 1] = ii.levelreq;
+                    uniqueDesc.itemStatsNum[4, 0] = ii.levelreq;
+                    uniqueDesc.itemStatsNum[4, 1] = ii.levelreq;
 
-                    runeDesc.itemStatsNum[9, 0] = ii.mindam;
-                    runeDesc.itemStatsNum[9, 1] = ii.maxdam;
+                    uniqueDesc.itemStatsNum[9, 0] = ii.mindam;
+                    uniqueDesc.itemStatsNum[9, 1] = ii.maxdam;
 
-                    runeDesc.itemStatsNum[11, 0] = ii.speed;
-                    runeDesc.itemStatsNum[11, 1] = ii.speed;
+                    uniqueDesc.itemStatsNum[11, 0] = ii.speed;
+                    uniqueDesc.itemStatsNum[11, 1] = ii.speed;
 
-                    runeDesc.itemStatsNum[12, 0] = ii.minstack;
-                    runeDesc.itemStatsNum[12, 1] = ii.maxstack;
+                    uniqueDesc.itemStatsNum[12, 0] = ii.minstack;
+                    uniqueDesc.itemStatsNum[12, 1] = ii.maxstack;
 
-                    for (int i = 0; i < runeDesc.itemStatsDisp.Length; i++)
+                    for (int i = 0; i < uniqueDesc.itemStatsDisp.Length; i++)
                     {
                         // A stat is listed only if its range is not 0-0. The display flags below
                         // can then hide rows that do not apply to this item kind.
-                        runeDesc.itemStatsDisp[i] = ((runeDesc.itemStatsNum[i, 0] != runeDesc.itemStatsNum[i, 1]) || (runeDesc.itemStatsNum[i, 0] != 0));
-                        runeDesc.itemStatsNumNew[i, 0] = runeDesc.itemStatsNum[i, 0];
-                        runeDesc.itemStatsNumNew[i, 1] = runeDesc.itemStatsNum[i, 1];
-                        runeDesc.itemStatsNumNew[i, 2] = 100;
-                        runeDesc.itemStatsNumNew[i, 3] = 100;
+                        uniqueDesc.itemStatsDisp[i] = ((uniqueDesc.itemStatsNum[i, 0] != uniqueDesc.itemStatsNum[i, 1]) || (uniqueDesc.itemStatsNum[i, 0] != 0));
+                        uniqueDesc.itemStatsNumNew[i, 0] = uniqueDesc.itemStatsNum[i, 0];
+                        uniqueDesc.itemStatsNumNew[i, 1] = uniqueDesc.itemStatsNum[i, 1];
+                        uniqueDesc.itemStatsNumNew[i, 2] = 100;
+                        uniqueDesc.itemStatsNumNew[i, 3] = 100;
                     }
 
                     // Items that are not usable with one or two hands show only one damage row.
@@ -519,37 +518,37 @@ namespace MedianRSU
                     {
                         if (ii._2handed)
                         {
-                            runeDesc.itemStatsDisp[1] = false;
+                            uniqueDesc.itemStatsDisp[1] = false;
                         }
                         else
                         {
-                            runeDesc.itemStatsDisp[2] = false;
+                            uniqueDesc.itemStatsDisp[2] = false;
                         }
                     }
 
                     // Row 9 is shown only when bootshieldother is 2.
                     if (ii.bootshieldother != 2)
                     {
-                        runeDesc.itemStatsDisp[9] = false;
+                        uniqueDesc.itemStatsDisp[9] = false;
                     }
 
                     if (ii.nodurability)
                     {
-                        runeDesc.itemStatsDisp[7] = false;
+                        uniqueDesc.itemStatsDisp[7] = false;
                     }
 
                     if (!ii.stackable)
                     {
-                        runeDesc.itemStatsDisp[12] = false;
+                        uniqueDesc.itemStatsDisp[12] = false;
                     }
 
-                    runeunique.desc = String.Concat(GetDesc(ri.prop, ri.par, ri.arg, runeDesc).Split(color, StringSplitOptions.None));
-                    runeunique.itemDesc = "";
+                    unique.desc = String.Concat(GetDesc(ri.prop, ri.par, ri.arg, uniqueDesc).Split(color, StringSplitOptions.None));
+                    unique.itemDesc = "";
                     string stat;
 
-                    for (int i = 0; i < runeDesc.itemStatsDisp.Length; i++)
+                    for (int i = 0; i < uniqueDesc.itemStatsDisp.Length; i++)
                     {
-                        if (runeDesc.itemStatsDisp[i])
+                        if (uniqueDesc.itemStatsDisp[i])
                         {
                             // This is the displayed value formula: floor(base * percent / 100) +
                             // flat. Columns 0/1 are the min/max base, 2/3 the low/high percent
@@ -557,10 +556,10 @@ namespace MedianRSU
                             // of the max end. For example, base 10/20, percent 100/150, [4]=2,
                             // [5]=3, [6]=1, [7]=1 gives num1=12, num2=18, num3=21, num4=31, shown
                             // as "(12-18) To (21-31)".
-                            int num1 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 0] * runeDesc.itemStatsNumNew[i, 2] / 100.0)) + runeDesc.itemStatsNumNew[i, 4];
-                            int num2 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 0] * runeDesc.itemStatsNumNew[i, 3] / 100.0)) + runeDesc.itemStatsNumNew[i, 5];
-                            int num3 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 1] * runeDesc.itemStatsNumNew[i, 2] / 100.0)) + runeDesc.itemStatsNumNew[i, 6];
-                            int num4 = (int)Math.Floor((runeDesc.itemStatsNumNew[i, 1] * runeDesc.itemStatsNumNew[i, 3] / 100.0)) + runeDesc.itemStatsNumNew[i, 7];
+                            int num1 = (int)Math.Floor((uniqueDesc.itemStatsNumNew[i, 0] * uniqueDesc.itemStatsNumNew[i, 2] / 100.0)) + uniqueDesc.itemStatsNumNew[i, 4];
+                            int num2 = (int)Math.Floor((uniqueDesc.itemStatsNumNew[i, 0] * uniqueDesc.itemStatsNumNew[i, 3] / 100.0)) + uniqueDesc.itemStatsNumNew[i, 5];
+                            int num3 = (int)Math.Floor((uniqueDesc.itemStatsNumNew[i, 1] * uniqueDesc.itemStatsNumNew[i, 2] / 100.0)) + uniqueDesc.itemStatsNumNew[i, 6];
+                            int num4 = (int)Math.Floor((uniqueDesc.itemStatsNumNew[i, 1] * uniqueDesc.itemStatsNumNew[i, 3] / 100.0)) + uniqueDesc.itemStatsNumNew[i, 7];
 
                             string chk = "";
                             string chk2 = "";
@@ -574,7 +573,7 @@ namespace MedianRSU
 
                             // The stat is tinted blue whenever any computed end differs from the
                             // untouched base, which marks it as modified by the item's properties.
-                            if (num1 != runeDesc.itemStatsNum[i, 0] || num2 != runeDesc.itemStatsNum[i, 0] || num3 != runeDesc.itemStatsNum[i, 1] || num4 != runeDesc.itemStatsNum[i, 1])
+                            if (num1 != uniqueDesc.itemStatsNum[i, 0] || num2 != uniqueDesc.itemStatsNum[i, 0] || num3 != uniqueDesc.itemStatsNum[i, 1] || num4 != uniqueDesc.itemStatsNum[i, 1])
                             {
                                 stat += "\\blue;";
                             }
@@ -634,13 +633,13 @@ namespace MedianRSU
 
                             if (i == 0 && stat.Contains("\\blue;"))
                             {
-                                if (runeDesc.itemStatsNum[i, 0] == runeDesc.itemStatsNum[i, 1])
+                                if (uniqueDesc.itemStatsNum[i, 0] == uniqueDesc.itemStatsNum[i, 1])
                                 {
-                                    stat += " \\white;(" + runeDesc.itemStatsNum[i, 0] + " Base Def)";
+                                    stat += " \\white;(" + uniqueDesc.itemStatsNum[i, 0] + " Base Def)";
                                 }
                                 else
                                 {
-                                    stat += " \\white;(" + runeDesc.itemStatsNum[i, 0] + "-" + runeDesc.itemStatsNum[i, 1] + " Base Def)";
+                                    stat += " \\white;(" + uniqueDesc.itemStatsNum[i, 0] + "-" + uniqueDesc.itemStatsNum[i, 1] + " Base Def)";
                                 }
                             }
 
@@ -651,12 +650,12 @@ namespace MedianRSU
                                 stat += " \\white;";
                             }
 
-                            runeunique.itemDesc += (stat + "\r\n");
+                            unique.itemDesc += (stat + "\r\n");
 
                         }
                     }
 
-                    items.Add(runeunique);
+                    items.Add(unique);
                 }
             }
 
@@ -728,7 +727,7 @@ namespace MedianRSU
             }
 
             int sti = 0;
-            ItemDesc[] runeDesct;
+            ItemDesc[] setItemDescs;
 
 
             // This walks setTable.list again in the same order as the first pass, so setTemp[sti]
@@ -740,7 +739,7 @@ namespace MedianRSU
                 sti++;
                 // Slot 0 describes the item's own properties. Slot j+1 holds the stats changed by
                 // the j-th additional (set) property.
-                runeDesct = new ItemDesc[ri.apropa.Length + 1];
+                setItemDescs = new ItemDesc[ri.apropa.Length + 1];
 
                 if (itemTable.table.ContainsKey(ri.item))
                 {
@@ -778,81 +777,81 @@ namespace MedianRSU
 
 
 
-                    for (int j = 0; j < runeDesct.Length; j++)
+                    for (int j = 0; j < setItemDescs.Length; j++)
                     {
-                        runeDesct[j] = new ItemDesc();
-                        runeDesct[j].invcasenbr = ii.invheight * ii.invwidth;
+                        setItemDescs[j] = new ItemDesc();
+                        setItemDescs[j].invcasenbr = ii.invheight * ii.invwidth;
 
-                        runeDesct[j].itemStatsNum[0, 0] = ii.minac;
-                        runeDesct[j].itemStatsNum[0, 1] = ii.maxac;
+                        setItemDescs[j].itemStatsNum[0, 0] = ii.minac;
+                        setItemDescs[j].itemStatsNum[0, 1] = ii.maxac;
 
-                        runeDesct[j].itemStatsNum[1, 0] = ii.mindam;
-                        runeDesct[j].itemStatsNum[1, 1] = ii.maxdam;
+                        setItemDescs[j].itemStatsNum[1, 0] = ii.mindam;
+                        setItemDescs[j].itemStatsNum[1, 1] = ii.maxdam;
 
-                        runeDesct[j].itemStatsNum[2, 0] = ii._2handmindam;
-                        runeDesct[j].itemStatsNum[2, 1] = ii._2handmaxdam;
+                        setItemDescs[j].itemStatsNum[2, 0] = ii._2handmindam;
+                        setItemDescs[j].itemStatsNum[2, 1] = ii._2handmaxdam;
 
-                        runeDesct[j].itemStatsNum[3, 0] = ii.minmisdam;
-                        runeDesct[j].itemStatsNum[3, 1] = ii.maxmisdam;
+                        setItemDescs[j].itemStatsNum[3, 0] = ii.minmisdam;
+                        setItemDescs[j].itemStatsNum[3, 1] = ii.maxmisdam;
 
-                        runeDesct[j].itemStatsNum[7, 0] = ii.durability;
-                        runeDesct[j].itemStatsNum[7, 1] = ii.durability;
+                        setItemDescs[j].itemStatsNum[7, 0] = ii.durability;
+                        setItemDescs[j].itemStatsNum[7, 1] = ii.durability;
 
-                        runeDesct[j].itemStatsNum[8, 0] = ii.block;
-                        runeDesct[j].itemStatsNum[8, 1] = ii.block;
+                        setItemDescs[j].itemStatsNum[8, 0] = ii.block;
+                        setItemDescs[j].itemStatsNum[8, 1] = ii.block;
 
-                        runeDesct[j].itemStatsNum[6, 0] = ii.reqdex;
-                        runeDesct[j].itemStatsNum[6, 1] = ii.reqdex;
+                        setItemDescs[j].itemStatsNum[6, 0] = ii.reqdex;
+                        setItemDescs[j].itemStatsNum[6, 1] = ii.reqdex;
 
-                        runeDesct[j].itemStatsNum[5, 0] = ii.reqstr;
-                        runeDesct[j].itemStatsNum[5, 1] = ii.reqstr;
+                        setItemDescs[j].itemStatsNum[5, 0] = ii.reqstr;
+                        setItemDescs[j].itemStatsNum[5, 1] = ii.reqstr;
 
-                        runeDesct[j].itemStatsNum[4, 0] = ii.levelreq;
-                        runeDesct[j].itemStatsNum[4, 1] = ii.levelreq;
+                        setItemDescs[j].itemStatsNum[4, 0] = ii.levelreq;
+                        setItemDescs[j].itemStatsNum[4, 1] = ii.levelreq;
 
-                        runeDesct[j].itemStatsNum[9, 0] = ii.mindam;
-                        runeDesct[j].itemStatsNum[9, 1] = ii.maxdam;
+                        setItemDescs[j].itemStatsNum[9, 0] = ii.mindam;
+                        setItemDescs[j].itemStatsNum[9, 1] = ii.maxdam;
 
-                        runeDesct[j].itemStatsNum[11, 0] = ii.speed;
-                        runeDesct[j].itemStatsNum[11, 1] = ii.speed;
+                        setItemDescs[j].itemStatsNum[11, 0] = ii.speed;
+                        setItemDescs[j].itemStatsNum[11, 1] = ii.speed;
 
-                        runeDesct[j].itemStatsNum[12, 0] = ii.minstack;
-                        runeDesct[j].itemStatsNum[12, 1] = ii.maxstack;
+                        setItemDescs[j].itemStatsNum[12, 0] = ii.minstack;
+                        setItemDescs[j].itemStatsNum[12, 1] = ii.maxstack;
 
-                        for (int i = 0; i < runeDesct[j].itemStatsDisp.Length; i++)
+                        for (int i = 0; i < setItemDescs[j].itemStatsDisp.Length; i++)
                         {
-                            runeDesct[j].itemStatsDisp[i] = ((runeDesct[j].itemStatsNum[i, 0] != runeDesct[j].itemStatsNum[i, 1]) || (runeDesct[j].itemStatsNum[i, 0] != 0));
-                            runeDesct[j].itemStatsNumNew[i, 0] = runeDesct[j].itemStatsNum[i, 0];
-                            runeDesct[j].itemStatsNumNew[i, 1] = runeDesct[j].itemStatsNum[i, 1];
-                            runeDesct[j].itemStatsNumNew[i, 2] = 100;
-                            runeDesct[j].itemStatsNumNew[i, 3] = 100;
+                            setItemDescs[j].itemStatsDisp[i] = ((setItemDescs[j].itemStatsNum[i, 0] != setItemDescs[j].itemStatsNum[i, 1]) || (setItemDescs[j].itemStatsNum[i, 0] != 0));
+                            setItemDescs[j].itemStatsNumNew[i, 0] = setItemDescs[j].itemStatsNum[i, 0];
+                            setItemDescs[j].itemStatsNumNew[i, 1] = setItemDescs[j].itemStatsNum[i, 1];
+                            setItemDescs[j].itemStatsNumNew[i, 2] = 100;
+                            setItemDescs[j].itemStatsNumNew[i, 3] = 100;
                         }
 
                         if (!ii._1or2handed)
                         {
                             if (ii._2handed)
                             {
-                                runeDesct[j].itemStatsDisp[1] = false;
+                                setItemDescs[j].itemStatsDisp[1] = false;
                             }
                             else
                             {
-                                runeDesct[j].itemStatsDisp[2] = false;
+                                setItemDescs[j].itemStatsDisp[2] = false;
                             }
                         }
 
                         if (ii.bootshieldother != 2)
                         {
-                            runeDesct[j].itemStatsDisp[9] = false;
+                            setItemDescs[j].itemStatsDisp[9] = false;
                         }
 
                         if (ii.nodurability)
                         {
-                            runeDesct[j].itemStatsDisp[7] = false;
+                            setItemDescs[j].itemStatsDisp[7] = false;
                         }
 
                         if (!ii.stackable)
                         {
-                            runeDesct[j].itemStatsDisp[12] = false;
+                            setItemDescs[j].itemStatsDisp[12] = false;
                         }
 
                     }
@@ -863,7 +862,7 @@ namespace MedianRSU
                     // the last count equal to the set size is shown as "Complete Set".
                     if (ri.addfunc != 0)
                     {
-                        setItm.desc = String.Concat(GetDesc(ri.prop, ri.par, ri.arg, runeDesct[0] ?? new ItemDesc()).Split(color, StringSplitOptions.None));
+                        setItm.desc = String.Concat(GetDesc(ri.prop, ri.par, ri.arg, setItemDescs[0] ?? new ItemDesc()).Split(color, StringSplitOptions.None));
                         StringBuilder pppr = new StringBuilder();
 
                         int partialsetsize = 2;
@@ -876,7 +875,7 @@ namespace MedianRSU
                             setsize = setItm.set.setItems.Count;
                         }
 
-                        for (int j = 0; j < runeDesct.Length - 1; j++)
+                        for (int j = 0; j < setItemDescs.Length - 1; j++)
                         {
 
                             string[] prop = { ri.apropa[j], ri.apropb[j] };
@@ -884,7 +883,7 @@ namespace MedianRSU
                             int[,] arg = {     {ri.aarga[j, 0], ri.aarga[j,1]},
                                        {ri.aargb[j, 0], ri.aargb[j,1]}
                                   };
-                            string ppropLine = String.Concat(GetDesc(prop, par, arg, runeDesct[j + 1]).Split(color, StringSplitOptions.None));
+                            string ppropLine = String.Concat(GetDesc(prop, par, arg, setItemDescs[j + 1]).Split(color, StringSplitOptions.None));
 
                             if (ppropLine != "")
                             {
@@ -927,20 +926,20 @@ namespace MedianRSU
                     }
                     else
                     {
-                        setItm.desc = String.Concat(GetDesc((string[])Tools.ArrayManip.ConcatenateArrays(ri.prop, ri.apropa, ri.apropb), (string[])Tools.ArrayManip.ConcatenateArrays(ri.par, ri.apara, ri.aparb), (int[,])Tools.ArrayManip.ConcatenateArraysMultipleDim(0, ri.arg, ri.aarga, ri.aargb), runeDesct[0] ?? new ItemDesc()).Split(color, StringSplitOptions.None));
+                        setItm.desc = String.Concat(GetDesc((string[])Tools.ArrayManip.ConcatenateArrays(ri.prop, ri.apropa, ri.apropb), (string[])Tools.ArrayManip.ConcatenateArrays(ri.par, ri.apara, ri.aparb), (int[,])Tools.ArrayManip.ConcatenateArraysMultipleDim(0, ri.arg, ri.aarga, ri.aargb), setItemDescs[0] ?? new ItemDesc()).Split(color, StringSplitOptions.None));
                     }
                     string stat;
 
 
                     setItm.itemDesc = "";
-                    for (int i = 0; i < runeDesct[0].itemStatsDisp.Length; i++)
+                    for (int i = 0; i < setItemDescs[0].itemStatsDisp.Length; i++)
                     {
-                        if (runeDesct[0].itemStatsDisp[i])
+                        if (setItemDescs[0].itemStatsDisp[i])
                         {
-                            int num1 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 4];
-                            int num2 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 5];
-                            int num3 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 6];
-                            int num4 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 7];
+                            int num1 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 0] * setItemDescs[0].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 4];
+                            int num2 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 0] * setItemDescs[0].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 5];
+                            int num3 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 1] * setItemDescs[0].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 6];
+                            int num4 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 1] * setItemDescs[0].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 7];
 
                             string chk = "";
                             string chk2 = "";
@@ -952,7 +951,7 @@ namespace MedianRSU
 
                             stat = ItemDesc.itemStats[i];
 
-                            if (num1 != runeDesct[0].itemStatsNum[i, 0] || num2 != runeDesct[0].itemStatsNum[i, 0] || num3 != runeDesct[0].itemStatsNum[i, 1] || num4 != runeDesct[0].itemStatsNum[i, 1])
+                            if (num1 != setItemDescs[0].itemStatsNum[i, 0] || num2 != setItemDescs[0].itemStatsNum[i, 0] || num3 != setItemDescs[0].itemStatsNum[i, 1] || num4 != setItemDescs[0].itemStatsNum[i, 1])
                             {
                                 stat += "\\blue;";
                             }
@@ -1007,13 +1006,13 @@ namespace MedianRSU
 
                             if (i == 0 && stat.Contains("\\blue;"))
                             {
-                                if (runeDesct[0].itemStatsNum[i, 0] == runeDesct[0].itemStatsNum[i, 1])
+                                if (setItemDescs[0].itemStatsNum[i, 0] == setItemDescs[0].itemStatsNum[i, 1])
                                 {
-                                    stat += " \\white;(" + runeDesct[0].itemStatsNum[i, 0] + " Base Def)";
+                                    stat += " \\white;(" + setItemDescs[0].itemStatsNum[i, 0] + " Base Def)";
                                 }
                                 else
                                 {
-                                    stat += " \\white;(" + runeDesct[0].itemStatsNum[i, 0] + "-" + runeDesct[0].itemStatsNum[i, 1] + " Base Def)";
+                                    stat += " \\white;(" + setItemDescs[0].itemStatsNum[i, 0] + "-" + setItemDescs[0].itemStatsNum[i, 1] + " Base Def)";
                                 }
                             }
 
@@ -1027,18 +1026,18 @@ namespace MedianRSU
                             if (ri.addfunc != 0)
                             {
 
-                                for (int j = 1; j < runeDesct.Length; j++)
+                                for (int j = 1; j < setItemDescs.Length; j++)
                                 {
-                                    if (runeDesct[j].itemStatsDisp[i] && runeDesct[0].itemStatsDisp[i])
+                                    if (setItemDescs[j].itemStatsDisp[i] && setItemDescs[0].itemStatsDisp[i])
                                     {
-                                        int numa1 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 4];
-                                        int numa2 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 5];
-                                        int numa3 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 6];
-                                        int numa4 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 7];
+                                        int numa1 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 0] * setItemDescs[j].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 4];
+                                        int numa2 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 0] * setItemDescs[j].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 5];
+                                        int numa3 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 1] * setItemDescs[j].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 6];
+                                        int numa4 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 1] * setItemDescs[j].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 7];
 
                                         stat = ItemDesc.itemStats[i];
 
-                                        if (numa1 != runeDesct[j].itemStatsNum[i, 0] || numa2 != runeDesct[j].itemStatsNum[i, 0] || numa3 != runeDesct[j].itemStatsNum[i, 1] || numa4 != runeDesct[j].itemStatsNum[i, 1])
+                                        if (numa1 != setItemDescs[j].itemStatsNum[i, 0] || numa2 != setItemDescs[j].itemStatsNum[i, 0] || numa3 != setItemDescs[j].itemStatsNum[i, 1] || numa4 != setItemDescs[j].itemStatsNum[i, 1])
                                         {
                                             if (ri.addfunc == 1)
                                             {
@@ -1047,18 +1046,18 @@ namespace MedianRSU
                                                 // summed, each base end takes the larger value, and
                                                 // 100 is subtracted once because both sides start at
                                                 // 100. For example, 100 + 150 - 100 = 150.
-                                                for (int k = 2; k < runeDesct[0].itemStatsNumNew.GetLength(1); k++)
+                                                for (int k = 2; k < setItemDescs[0].itemStatsNumNew.GetLength(1); k++)
                                                 {
-                                                    runeDesct[j].itemStatsNumNew[i, k] += runeDesct[0].itemStatsNumNew[i, k];
+                                                    setItemDescs[j].itemStatsNumNew[i, k] += setItemDescs[0].itemStatsNumNew[i, k];
                                                 }
-                                                runeDesct[j].itemStatsNumNew[i, 0] = Math.Max(runeDesct[0].itemStatsNumNew[i, 0], runeDesct[j].itemStatsNumNew[i, 0]);
-                                                runeDesct[j].itemStatsNumNew[i, 1] = Math.Max(runeDesct[0].itemStatsNumNew[i, 1], runeDesct[j].itemStatsNumNew[i, 1]);
-                                                runeDesct[j].itemStatsNumNew[i, 2] -= 100;
-                                                runeDesct[j].itemStatsNumNew[i, 3] -= 100;
-                                                numa1 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 4];
-                                                numa2 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 0] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 5];
-                                                numa3 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 6];
-                                                numa4 = (int)Math.Floor((runeDesct[j].itemStatsNumNew[i, 1] * runeDesct[j].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[j].itemStatsNumNew[i, 7];
+                                                setItemDescs[j].itemStatsNumNew[i, 0] = Math.Max(setItemDescs[0].itemStatsNumNew[i, 0], setItemDescs[j].itemStatsNumNew[i, 0]);
+                                                setItemDescs[j].itemStatsNumNew[i, 1] = Math.Max(setItemDescs[0].itemStatsNumNew[i, 1], setItemDescs[j].itemStatsNumNew[i, 1]);
+                                                setItemDescs[j].itemStatsNumNew[i, 2] -= 100;
+                                                setItemDescs[j].itemStatsNumNew[i, 3] -= 100;
+                                                numa1 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 0] * setItemDescs[j].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 4];
+                                                numa2 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 0] * setItemDescs[j].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 5];
+                                                numa3 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 1] * setItemDescs[j].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 6];
+                                                numa4 = (int)Math.Floor((setItemDescs[j].itemStatsNumNew[i, 1] * setItemDescs[j].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[j].itemStatsNumNew[i, 7];
 
                                                 chk = "";
                                                 chk2 = "";
@@ -1152,19 +1151,19 @@ namespace MedianRSU
                                                 // For count-based bonuses, the changes build up in
                                                 // slot 0, so each successive "(n items)" line shows
                                                 // the running total up to that count.
-                                                for (int k = 2; k < runeDesct[0].itemStatsNumNew.GetLength(1); k++)
+                                                for (int k = 2; k < setItemDescs[0].itemStatsNumNew.GetLength(1); k++)
                                                 {
-                                                    runeDesct[0].itemStatsNumNew[i, k] += runeDesct[j].itemStatsNumNew[i, k];
+                                                    setItemDescs[0].itemStatsNumNew[i, k] += setItemDescs[j].itemStatsNumNew[i, k];
                                                 }
-                                                runeDesct[0].itemStatsNumNew[i, 0] = Math.Max(runeDesct[0].itemStatsNumNew[i, 0], runeDesct[j].itemStatsNumNew[i, 0]);
-                                                runeDesct[0].itemStatsNumNew[i, 1] = Math.Max(runeDesct[0].itemStatsNumNew[i, 1], runeDesct[j].itemStatsNumNew[i, 1]);
-                                                runeDesct[0].itemStatsNumNew[i, 2] -= 100;
-                                                runeDesct[0].itemStatsNumNew[i, 3] -= 100;
+                                                setItemDescs[0].itemStatsNumNew[i, 0] = Math.Max(setItemDescs[0].itemStatsNumNew[i, 0], setItemDescs[j].itemStatsNumNew[i, 0]);
+                                                setItemDescs[0].itemStatsNumNew[i, 1] = Math.Max(setItemDescs[0].itemStatsNumNew[i, 1], setItemDescs[j].itemStatsNumNew[i, 1]);
+                                                setItemDescs[0].itemStatsNumNew[i, 2] -= 100;
+                                                setItemDescs[0].itemStatsNumNew[i, 3] -= 100;
 
-                                                numa1 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 4];
-                                                numa2 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 0] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 5];
-                                                numa3 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 2] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 6];
-                                                numa4 = (int)Math.Floor((runeDesct[0].itemStatsNumNew[i, 1] * runeDesct[0].itemStatsNumNew[i, 3] / 100.0)) + runeDesct[0].itemStatsNumNew[i, 7];
+                                                numa1 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 0] * setItemDescs[0].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 4];
+                                                numa2 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 0] * setItemDescs[0].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 5];
+                                                numa3 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 1] * setItemDescs[0].itemStatsNumNew[i, 2] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 6];
+                                                numa4 = (int)Math.Floor((setItemDescs[0].itemStatsNumNew[i, 1] * setItemDescs[0].itemStatsNumNew[i, 3] / 100.0)) + setItemDescs[0].itemStatsNumNew[i, 7];
 
                                                 chk = "";
                                                 chk2 = "";
