@@ -465,41 +465,41 @@ namespace MedianRSU
                         unique.classFlag |= itemTypeList.table[ii.type2].ClassFlag;
                     }
 
-                    uniqueDesc.itemStatsNum[0, 0] = ii.minac;
-                    uniqueDesc.itemStatsNum[0, 1] = ii.maxac;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Def, 0] = ii.minac;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Def, 1] = ii.maxac;
 
-                    uniqueDesc.itemStatsNum[1, 0] = ii.mindam;
-                    uniqueDesc.itemStatsNum[1, 1] = ii.maxdam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Dmg1, 0] = ii.mindam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Dmg1, 1] = ii.maxdam;
 
-                    uniqueDesc.itemStatsNum[2, 0] = ii._2handmindam;
-                    uniqueDesc.itemStatsNum[2, 1] = ii._2handmaxdam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Dmg2, 0] = ii._2handmindam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Dmg2, 1] = ii._2handmaxdam;
 
-                    uniqueDesc.itemStatsNum[3, 0] = ii.minmisdam;
-                    uniqueDesc.itemStatsNum[3, 1] = ii.maxmisdam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.DmgT, 0] = ii.minmisdam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.DmgT, 1] = ii.maxmisdam;
 
-                    uniqueDesc.itemStatsNum[7, 0] = ii.durability;
-                    uniqueDesc.itemStatsNum[7, 1] = ii.durability;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Dur, 0] = ii.durability;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Dur, 1] = ii.durability;
 
-                    uniqueDesc.itemStatsNum[8, 0] = ii.block;
-                    uniqueDesc.itemStatsNum[8, 1] = ii.block;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.CtB, 0] = ii.block;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.CtB, 1] = ii.block;
 
-                    uniqueDesc.itemStatsNum[6, 0] = ii.reqdex;
-                    uniqueDesc.itemStatsNum[6, 1] = ii.reqdex;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.ReqDex, 0] = ii.reqdex;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.ReqDex, 1] = ii.reqdex;
 
-                    uniqueDesc.itemStatsNum[5, 0] = ii.reqstr;
-                    uniqueDesc.itemStatsNum[5, 1] = ii.reqstr;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.ReqStr, 0] = ii.reqstr;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.ReqStr, 1] = ii.reqstr;
 
-                    uniqueDesc.itemStatsNum[4, 0] = ii.levelreq;
-                    uniqueDesc.itemStatsNum[4, 1] = ii.levelreq;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.ReqLvl, 0] = ii.levelreq;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.ReqLvl, 1] = ii.levelreq;
 
-                    uniqueDesc.itemStatsNum[9, 0] = ii.mindam;
-                    uniqueDesc.itemStatsNum[9, 1] = ii.maxdam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Smt, 0] = ii.mindam;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Smt, 1] = ii.maxdam;
 
-                    uniqueDesc.itemStatsNum[11, 0] = ii.speed;
-                    uniqueDesc.itemStatsNum[11, 1] = ii.speed;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Speed, 0] = ii.speed;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Speed, 1] = ii.speed;
 
-                    uniqueDesc.itemStatsNum[12, 0] = ii.minstack;
-                    uniqueDesc.itemStatsNum[12, 1] = ii.maxstack;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Stack, 0] = ii.minstack;
+                    uniqueDesc.itemStatsNum[(int)ItemDesc.IDesc.Stack, 1] = ii.maxstack;
 
                     for (int i = 0; i < uniqueDesc.itemStatsDisp.Length; i++)
                     {
@@ -518,28 +518,28 @@ namespace MedianRSU
                     {
                         if (ii._2handed)
                         {
-                            uniqueDesc.itemStatsDisp[1] = false;
+                            uniqueDesc.itemStatsDisp[(int)ItemDesc.IDesc.Dmg1] = false;
                         }
                         else
                         {
-                            uniqueDesc.itemStatsDisp[2] = false;
+                            uniqueDesc.itemStatsDisp[(int)ItemDesc.IDesc.Dmg2] = false;
                         }
                     }
 
                     // Row 9 is shown only when bootshieldother is 2.
                     if (ii.bootshieldother != 2)
                     {
-                        uniqueDesc.itemStatsDisp[9] = false;
+                        uniqueDesc.itemStatsDisp[(int)ItemDesc.IDesc.Smt] = false;
                     }
 
                     if (ii.nodurability)
                     {
-                        uniqueDesc.itemStatsDisp[7] = false;
+                        uniqueDesc.itemStatsDisp[(int)ItemDesc.IDesc.Dur] = false;
                     }
 
                     if (!ii.stackable)
                     {
-                        uniqueDesc.itemStatsDisp[12] = false;
+                        uniqueDesc.itemStatsDisp[(int)ItemDesc.IDesc.Stack] = false;
                     }
 
                     unique.desc = String.Concat(GetDesc(ri.prop, ri.par, ri.arg, uniqueDesc).Split(color, StringSplitOptions.None));
@@ -602,7 +602,7 @@ namespace MedianRSU
                             }
 
                             // Stat row 8 is block chance, so it alone gets a percent sign.
-                            if (i == 8)
+                            if (i == (int)ItemDesc.IDesc.CtB)
                             {
                                 chk += "%";
                                 chk2 += "%";
@@ -619,7 +619,7 @@ namespace MedianRSU
 
                             // Rows 1-3 are damage rows. For them the average of each end is
                             // appended, for example (12+21)/2 = 16.5.
-                            if (i == 1 || i == 2 || i == 3)
+                            if (i == (int)ItemDesc.IDesc.Dmg1 || i == (int)ItemDesc.IDesc.Dmg2 || i == (int)ItemDesc.IDesc.DmgT)
                             {
                                 if (num1s2 == num2s2)
                                 {
@@ -631,7 +631,7 @@ namespace MedianRSU
                                 }
                             }
 
-                            if (i == 0 && stat.Contains("\\blue;"))
+                            if (i == (int)ItemDesc.IDesc.Def && stat.Contains("\\blue;"))
                             {
                                 if (uniqueDesc.itemStatsNum[i, 0] == uniqueDesc.itemStatsNum[i, 1])
                                 {
@@ -782,41 +782,41 @@ namespace MedianRSU
                         setItemDescs[j] = new ItemDesc();
                         setItemDescs[j].invcasenbr = ii.invheight * ii.invwidth;
 
-                        setItemDescs[j].itemStatsNum[0, 0] = ii.minac;
-                        setItemDescs[j].itemStatsNum[0, 1] = ii.maxac;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Def, 0] = ii.minac;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Def, 1] = ii.maxac;
 
-                        setItemDescs[j].itemStatsNum[1, 0] = ii.mindam;
-                        setItemDescs[j].itemStatsNum[1, 1] = ii.maxdam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Dmg1, 0] = ii.mindam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Dmg1, 1] = ii.maxdam;
 
-                        setItemDescs[j].itemStatsNum[2, 0] = ii._2handmindam;
-                        setItemDescs[j].itemStatsNum[2, 1] = ii._2handmaxdam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Dmg2, 0] = ii._2handmindam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Dmg2, 1] = ii._2handmaxdam;
 
-                        setItemDescs[j].itemStatsNum[3, 0] = ii.minmisdam;
-                        setItemDescs[j].itemStatsNum[3, 1] = ii.maxmisdam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.DmgT, 0] = ii.minmisdam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.DmgT, 1] = ii.maxmisdam;
 
-                        setItemDescs[j].itemStatsNum[7, 0] = ii.durability;
-                        setItemDescs[j].itemStatsNum[7, 1] = ii.durability;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Dur, 0] = ii.durability;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Dur, 1] = ii.durability;
 
-                        setItemDescs[j].itemStatsNum[8, 0] = ii.block;
-                        setItemDescs[j].itemStatsNum[8, 1] = ii.block;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.CtB, 0] = ii.block;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.CtB, 1] = ii.block;
 
-                        setItemDescs[j].itemStatsNum[6, 0] = ii.reqdex;
-                        setItemDescs[j].itemStatsNum[6, 1] = ii.reqdex;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.ReqDex, 0] = ii.reqdex;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.ReqDex, 1] = ii.reqdex;
 
-                        setItemDescs[j].itemStatsNum[5, 0] = ii.reqstr;
-                        setItemDescs[j].itemStatsNum[5, 1] = ii.reqstr;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.ReqStr, 0] = ii.reqstr;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.ReqStr, 1] = ii.reqstr;
 
-                        setItemDescs[j].itemStatsNum[4, 0] = ii.levelreq;
-                        setItemDescs[j].itemStatsNum[4, 1] = ii.levelreq;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.ReqLvl, 0] = ii.levelreq;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.ReqLvl, 1] = ii.levelreq;
 
-                        setItemDescs[j].itemStatsNum[9, 0] = ii.mindam;
-                        setItemDescs[j].itemStatsNum[9, 1] = ii.maxdam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Smt, 0] = ii.mindam;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Smt, 1] = ii.maxdam;
 
-                        setItemDescs[j].itemStatsNum[11, 0] = ii.speed;
-                        setItemDescs[j].itemStatsNum[11, 1] = ii.speed;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Speed, 0] = ii.speed;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Speed, 1] = ii.speed;
 
-                        setItemDescs[j].itemStatsNum[12, 0] = ii.minstack;
-                        setItemDescs[j].itemStatsNum[12, 1] = ii.maxstack;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Stack, 0] = ii.minstack;
+                        setItemDescs[j].itemStatsNum[(int)ItemDesc.IDesc.Stack, 1] = ii.maxstack;
 
                         for (int i = 0; i < setItemDescs[j].itemStatsDisp.Length; i++)
                         {
@@ -831,27 +831,27 @@ namespace MedianRSU
                         {
                             if (ii._2handed)
                             {
-                                setItemDescs[j].itemStatsDisp[1] = false;
+                                setItemDescs[j].itemStatsDisp[(int)ItemDesc.IDesc.Dmg1] = false;
                             }
                             else
                             {
-                                setItemDescs[j].itemStatsDisp[2] = false;
+                                setItemDescs[j].itemStatsDisp[(int)ItemDesc.IDesc.Dmg2] = false;
                             }
                         }
 
                         if (ii.bootshieldother != 2)
                         {
-                            setItemDescs[j].itemStatsDisp[9] = false;
+                            setItemDescs[j].itemStatsDisp[(int)ItemDesc.IDesc.Smt] = false;
                         }
 
                         if (ii.nodurability)
                         {
-                            setItemDescs[j].itemStatsDisp[7] = false;
+                            setItemDescs[j].itemStatsDisp[(int)ItemDesc.IDesc.Dur] = false;
                         }
 
                         if (!ii.stackable)
                         {
-                            setItemDescs[j].itemStatsDisp[12] = false;
+                            setItemDescs[j].itemStatsDisp[(int)ItemDesc.IDesc.Stack] = false;
                         }
 
                     }
@@ -977,7 +977,7 @@ namespace MedianRSU
                                 chk2 = chk;
                             }
 
-                            if (i == 8)
+                            if (i == (int)ItemDesc.IDesc.CtB)
                             {
                                 chk += "%";
                                 chk2 += "%";
@@ -992,7 +992,7 @@ namespace MedianRSU
                                 stat += chk + " To" + chk2;
                             }
 
-                            if (i == 1 || i == 2 || i == 3)
+                            if (i == (int)ItemDesc.IDesc.Dmg1 || i == (int)ItemDesc.IDesc.Dmg2 || i == (int)ItemDesc.IDesc.DmgT)
                             {
                                 if (num1s2 == num2s2)
                                 {
@@ -1004,7 +1004,7 @@ namespace MedianRSU
                                 }
                             }
 
-                            if (i == 0 && stat.Contains("\\blue;"))
+                            if (i == (int)ItemDesc.IDesc.Def && stat.Contains("\\blue;"))
                             {
                                 if (setItemDescs[0].itemStatsNum[i, 0] == setItemDescs[0].itemStatsNum[i, 1])
                                 {
@@ -1091,7 +1091,7 @@ namespace MedianRSU
                                                     chk2 = chk;
                                                 }
 
-                                                if (i == 8)
+                                                if (i == (int)ItemDesc.IDesc.CtB)
                                                 {
                                                     chk += "%";
                                                     chk2 += "%";
@@ -1106,7 +1106,7 @@ namespace MedianRSU
                                                     stat += chk + " To" + chk2;
                                                 }
 
-                                                if (i == 1 || i == 2 || i == 3)
+                                                if (i == (int)ItemDesc.IDesc.Dmg1 || i == (int)ItemDesc.IDesc.Dmg2 || i == (int)ItemDesc.IDesc.DmgT)
                                                 {
                                                     if (num1s2 == num2s2)
                                                     {
@@ -1197,7 +1197,7 @@ namespace MedianRSU
                                                     chk2 = chk;
                                                 }
 
-                                                if (i == 8)
+                                                if (i == (int)ItemDesc.IDesc.CtB)
                                                 {
                                                     chk += "%";
                                                     chk2 += "%";
@@ -1212,7 +1212,7 @@ namespace MedianRSU
                                                     stat += chk + " To" + chk2;
                                                 }
 
-                                                if (i == 1 || i == 2 || i == 3)
+                                                if (i == (int)ItemDesc.IDesc.Dmg1 || i == (int)ItemDesc.IDesc.Dmg2 || i == (int)ItemDesc.IDesc.DmgT)
                                                 {
                                                     if (num1s2 == num2s2)
                                                     {
@@ -1577,23 +1577,23 @@ namespace MedianRSU
                 // Flat min damage is added to columns 4/5 and flat max damage to columns 6/7 of
                 // the one-hand, two-hand and missile damage rows. This lets the item stat block
                 // show the boosted base damage.
-                itemDesc.itemStatsNumNew[1, 4] += damage[1];
-                itemDesc.itemStatsNumNew[1, 5] += damage[2];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 4] += damage[1];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 5] += damage[2];
 
-                itemDesc.itemStatsNumNew[2, 4] += damage[1];
-                itemDesc.itemStatsNumNew[2, 5] += damage[2];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 4] += damage[1];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 5] += damage[2];
 
-                itemDesc.itemStatsNumNew[3, 4] += damage[1];
-                itemDesc.itemStatsNumNew[3, 5] += damage[2];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 4] += damage[1];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 5] += damage[2];
 
-                itemDesc.itemStatsNumNew[1, 6] += damage[4];
-                itemDesc.itemStatsNumNew[1, 7] += damage[5];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 6] += damage[4];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 7] += damage[5];
 
-                itemDesc.itemStatsNumNew[2, 6] += damage[4];
-                itemDesc.itemStatsNumNew[2, 7] += damage[5];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 6] += damage[4];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 7] += damage[5];
 
-                itemDesc.itemStatsNumNew[3, 6] += damage[4];
-                itemDesc.itemStatsNumNew[3, 7] += damage[5];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 6] += damage[4];
+                itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 7] += damage[5];
             }
 
             if (fire[0] >= 0 && fire[3] >= 0)
@@ -1852,42 +1852,42 @@ namespace MedianRSU
 
                         if (props[i].stat == "armorclass")
                         {
-                            itemDesc.itemStatsNumNew[0, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[0, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 5] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[0, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[0, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 7] += props[i].max;
                         }
 
                         else if (props[i].stat == "item_armor_percent")
                         {
                             // For enhanced defense, both base ends are set to the base max plus
                             // one before the percent is applied, so the result is a single value.
-                            itemDesc.itemStatsNumNew[0, 0] = itemDesc.itemStatsNum[0, 1] + 1;
-                            itemDesc.itemStatsNumNew[0, 1] = itemDesc.itemStatsNum[0, 1] + 1;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 0] = itemDesc.itemStatsNum[(int)ItemDesc.IDesc.Def, 1] + 1;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 1] = itemDesc.itemStatsNum[(int)ItemDesc.IDesc.Def, 1] + 1;
 
-                            itemDesc.itemStatsNumNew[0, 2] += props[i].min;
-                            itemDesc.itemStatsNumNew[0, 3] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 2] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 3] += props[i].max;
 
                         }
 
                         else if (props[i].stat == "maxdurability")
                         {
-                            itemDesc.itemStatsNumNew[7, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[7, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 5] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[7, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[7, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 7] += props[i].max;
 
                         }
 
                         else if (props[i].stat == "item_extra_stack")
                         {
-                            itemDesc.itemStatsNumNew[12, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[12, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Stack, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Stack, 5] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[12, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[12, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Stack, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Stack, 7] += props[i].max;
 
                         }
 
@@ -1895,55 +1895,55 @@ namespace MedianRSU
                         {
                             // The requirement percent changes both the dexterity row (6) and the
                             // strength row (5).
-                            itemDesc.itemStatsNumNew[6, 2] += props[i].min;
-                            itemDesc.itemStatsNumNew[6, 3] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.ReqDex, 2] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.ReqDex, 3] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[5, 2] += props[i].min;
-                            itemDesc.itemStatsNumNew[5, 3] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.ReqStr, 2] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.ReqStr, 3] += props[i].max;
 
                         }
 
                         else if (props[i].stat == "toblock")
                         {
-                            itemDesc.itemStatsNumNew[8, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[8, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.CtB, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.CtB, 5] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[8, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[8, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.CtB, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.CtB, 7] += props[i].max;
 
                         }
 
                         if (props[i].func == 5)
                         {
 
-                            itemDesc.itemStatsNumNew[1, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[1, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 5] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[2, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[2, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 5] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[3, 4] += props[i].min;
-                            itemDesc.itemStatsNumNew[3, 5] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 4] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 5] += props[i].max;
 
                         }
 
                         else if (props[i].func == 6)
                         {
-                            itemDesc.itemStatsNumNew[1, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[1, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 7] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[2, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[2, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 7] += props[i].max;
 
-                            itemDesc.itemStatsNumNew[3, 6] += props[i].min;
-                            itemDesc.itemStatsNumNew[3, 7] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 6] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 7] += props[i].max;
                         }
 
                         else if (props[i].func == 13)
                         {
                             // Func 13 is treated as a durability percent.
-                            itemDesc.itemStatsNumNew[7, 2] += props[i].min;
-                            itemDesc.itemStatsNumNew[7, 3] += props[i].max;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 2] += props[i].min;
+                            itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 3] += props[i].max;
                         }
 
                         // opparam keeps its last value for later properties in this call. It
@@ -1981,14 +1981,14 @@ namespace MedianRSU
                             break;
                         }
 
-                        itemDesc.itemStatsNumNew[1, 2] += props[i].min;
-                        itemDesc.itemStatsNumNew[1, 3] += props[i].max;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 2] += props[i].min;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 3] += props[i].max;
 
-                        itemDesc.itemStatsNumNew[2, 2] += props[i].min;
-                        itemDesc.itemStatsNumNew[2, 3] += props[i].max;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 2] += props[i].min;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 3] += props[i].max;
 
-                        itemDesc.itemStatsNumNew[3, 2] += props[i].min;
-                        itemDesc.itemStatsNumNew[3, 3] += props[i].max;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 2] += props[i].min;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 3] += props[i].max;
 
                         b = (tbl.table.ContainsKey("strModEnhancedDamage") ? tbl.table["strModEnhancedDamage"].Replace("\\n", "") : "Enhanced Damage");
 
@@ -2171,7 +2171,7 @@ namespace MedianRSU
                     case 20:
                         // Indestructible items hide their durability row, even when the stat
                         // itself is not in the table.
-                        itemDesc.itemStatsDisp[7] = false;
+                        itemDesc.itemStatsDisp[(int)ItemDesc.IDesc.Dur] = false;
                         if (!iscTable.table.ContainsKey(props[i].stat))
                         {
                             break;
@@ -2254,26 +2254,26 @@ namespace MedianRSU
                     case 23:
                         // Ethereal adds 50 percent to the defense, damage and durability rows, and
                         // adds 1 flat to durability at both ends.
-                        itemDesc.itemStatsNumNew[0, 2] += 50;
-                        itemDesc.itemStatsNumNew[0, 3] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 2] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Def, 3] += 50;
 
-                        itemDesc.itemStatsNumNew[1, 2] += 50;
-                        itemDesc.itemStatsNumNew[1, 3] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 2] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg1, 3] += 50;
 
-                        itemDesc.itemStatsNumNew[2, 2] += 50;
-                        itemDesc.itemStatsNumNew[2, 3] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 2] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dmg2, 3] += 50;
 
-                        itemDesc.itemStatsNumNew[3, 2] += 50;
-                        itemDesc.itemStatsNumNew[3, 3] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 2] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.DmgT, 3] += 50;
 
-                        itemDesc.itemStatsNumNew[7, 2] += 50;
-                        itemDesc.itemStatsNumNew[7, 3] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 2] += 50;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 3] += 50;
 
-                        itemDesc.itemStatsNumNew[7, 4] += 1;
-                        itemDesc.itemStatsNumNew[7, 5] += 1;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 4] += 1;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 5] += 1;
 
-                        itemDesc.itemStatsNumNew[7, 6] += 1;
-                        itemDesc.itemStatsNumNew[7, 7] += 1;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 6] += 1;
+                        itemDesc.itemStatsNumNew[(int)ItemDesc.IDesc.Dur, 7] += 1;
 
                         s = (tbl.table.ContainsKey("X-ETH") ? tbl.table["X-ETH"] : "Ethereal (Cannot be Repaired).");
                         renderedProp.Add(new DescLine(s, 0));
