@@ -345,7 +345,7 @@ namespace MedianRSU
             this.classFlag = (Byte.TryParse(xml.GetAttribute("ClassFlag"), System.Globalization.NumberStyles.HexNumber, null, out cf) ? cf : (Byte)0x0);
             // The description is the element's own text content. It is read last, after every
             // attribute has been taken.
-            this.desc = this.desc = xml.ReadString().TrimStart(new char[] { '\r', '\n' }).TrimEnd(new char[] { '\r', '\n' });
+            this.desc = xml.ReadString().TrimStart(new char[] { '\r', '\n' }).TrimEnd(new char[] { '\r', '\n' });
         }
         public override void ToXML(XmlTextWriter xml)
         {
@@ -642,7 +642,7 @@ namespace MedianRSU
             this.classFlag = (Byte.TryParse(xml.GetAttribute("ClassFlag"), System.Globalization.NumberStyles.HexNumber, null, out cf) ? cf : (Byte)0x0);
 
             this.itemDesc = xml.GetAttribute("ItemDesc") ?? "";
-            this.desc = this.desc = xml.ReadString().TrimStart(new char[] { '\r', '\n' }).TrimEnd(new char[] { '\r', '\n' });
+            this.desc = xml.ReadString().TrimStart(new char[] { '\r', '\n' }).TrimEnd(new char[] { '\r', '\n' });
         }
         public override void ToXML(XmlTextWriter xml)
         {

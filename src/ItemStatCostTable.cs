@@ -171,7 +171,7 @@ namespace MedianRSU
 								if (groups.ContainsKey(table[key].dgrp))
 								{
 									// Adds one to the count for this group.
-									groups[table[key].dgrp] = ++groups[table[key].dgrp];
+									groups[table[key].dgrp]++;
 								}
 								else
 								{

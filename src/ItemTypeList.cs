@@ -34,7 +34,7 @@ namespace MedianRSU
          Dictionary<string, int[]> typesGemSocket = new Dictionary<string, int[]>();
          // Each type gets its own bit, starting at bit 0 and shifting left once per type in sorted
          // order.
-         Tools.Flags baseflag = new Tools.Flags((ulong)1,0,0,0); 
+         Tools.Flags baseflag = new Tools.Flags(1,0,0,0); 
 
          foreach (ItemType it in list)
             typesGemSocket[it.Code] = new int[4];
@@ -51,7 +51,7 @@ namespace MedianRSU
                   {
                      for (int j = 0; j < 3; j++)
                         if (typesGemSocket[def[i]][j] == 0)
-                           typesGemSocket[def[i]][j] = (int)kvp.Value.gemapplytype==j ? 1 : 0;
+                           typesGemSocket[def[i]][j] = kvp.Value.gemapplytype==j ? 1 : 0;
                      // Sockets are limited by the item's grid cells. A 2x3 item with 6 gemsocket
                      // gives 6, and with 8 it gives 6.
                      typesGemSocket[def[i]][3] = Math.Max(Math.Min(kvp.Value.gemsocket,kvp.Value.invheight*kvp.Value.invwidth),typesGemSocket[def[i]][3]);

@@ -266,19 +266,19 @@ namespace MedianRSU
                         {
                             iTypeAllowed[0] += parent.Desc + "/";
                             bms[0] |= parent.Flag;
-                            bs[0] |= (byte)parent.ClassFlag;
+                            bs[0] |= parent.ClassFlag;
                         }
                         if (parent.GemSocketArmor)
                         {
                             iTypeAllowed[1] += parent.Desc + "/";
                             bms[1] |= parent.Flag;
-                            bs[1] |= (byte)parent.ClassFlag;
+                            bs[1] |= parent.ClassFlag;
                         }
                         if (parent.GemSocketShield)
                         {
                             iTypeAllowed[2] += parent.Desc + "/";
                             bms[2] |= parent.Flag;
-                            bs[2] |= (byte)parent.ClassFlag;
+                            bs[2] |= parent.ClassFlag;
                         }
                     }
                 }
