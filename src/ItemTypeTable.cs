@@ -172,7 +172,7 @@ namespace MedianRSU
 
 		private void CreateTable()
 		{
-			StreamReader sr1 = null, sr2 = null;
+			StreamReader settingsReader = null, itemTypesReader = null;
 			try
 			{
 				FileInfo f1 = new FileInfo(itemTypes_txt);
@@ -180,10 +180,10 @@ namespace MedianRSU
 
 				if (f1.Exists && f2.Exists)
 				{
-					sr1 = new StreamReader(f2.OpenRead());
-					sr2 = new StreamReader(f1.OpenRead());
+					settingsReader = new StreamReader(f2.OpenRead());
+					itemTypesReader = new StreamReader(f1.OpenRead());
 
-					XmlTextReader reader = new XmlTextReader(sr1);
+					XmlTextReader reader = new XmlTextReader(settingsReader);
 					// With no resolver, external entities and DTDs are not fetched from outside
 					// the file.
 					reader.XmlResolver = null;
@@ -263,7 +263,7 @@ namespace MedianRSU
 					string line;
 					string[] strArray;
 
-					strArray = sr2.ReadLine().Split(delimiter);
+					strArray = itemTypesReader.ReadLine().Split(delimiter);
 
 					for (int i = 0; i < strArray.Length; i++)
 					{
@@ -284,9 +284,9 @@ namespace MedianRSU
 
 					// body
 
-					while (sr2.Peek() >= 0)
+					while (itemTypesReader.Peek() >= 0)
 					{
-						strArray = sr2.ReadLine().Split(delimiter);
+						strArray = itemTypesReader.ReadLine().Split(delimiter);
 
 						// Rows that are too short, or that have an empty code, are skipped. A
 						// repeated code overwrites the earlier row.
@@ -332,8 +332,8 @@ namespace MedianRSU
 			}
 			finally
 			{
-				if (sr1 != null) { sr1.Close(); }
-				if (sr2 != null) { sr2.Close(); }
+				if (settingsReader != null) { settingsReader.Close(); }
+				if (itemTypesReader != null) { itemTypesReader.Close(); }
 			}
 		}
 	}
