@@ -131,7 +131,7 @@ namespace MedianRSU
             }
 
             List<string> list = new List<string>();
-            int temp;
+            int index;
             foreach (RunesItem ri in runeTable.list)
             {
                 foreach (string str in ri.rune)
@@ -141,10 +141,10 @@ namespace MedianRSU
                         // BinarySearch plus insertion at the complement index keeps the list
                         // sorted with the default string comparer and free of duplicates. Empty
                         // slots in a rune row are skipped.
-                        temp = list.BinarySearch(str);
-                        if (temp < 0)
+                        index = list.BinarySearch(str);
+                        if (index < 0)
                         {
-                            list.Insert(~temp, str);
+                            list.Insert(~index, str);
                         }
                     }
                 }
