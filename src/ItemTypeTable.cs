@@ -260,7 +260,6 @@ namespace MedianRSU
 
 					char[] delimiter = { '\t' };
 
-					string line;
 					string[] strArray;
 
 					strArray = itemTypesReader.ReadLine().Split(delimiter);
